@@ -27,7 +27,7 @@ namespace Native.Wrap
                         AppInfo apInfo = res.data;
                         // ApiEnv is set only on the native path. The sample paths leave it at its
                         // default.
-                        NativeSDK.Instance.ApiEnv = apInfo.configInfo.isOnlineServer ? ApiEnvironment.Online : ApiEnvironment.Offline;
+                        NativeSDK.Instance.ApiEnv = apInfo.configInfo.isOnlineServer ? ApiEnvironment.Release : ApiEnvironment.Debug;
                         // Fields "A", "B" and "7" give "A|B|7".
                         String UserAgent = apInfo.deviceInfo.manufacturer + "|" + apInfo.deviceInfo.phoneModel + "|" + apInfo.deviceInfo.sysVersion;
                         NativeSDK.Instance.AliLog.addOrUpdateChannel(apInfo.configInfo.channel);

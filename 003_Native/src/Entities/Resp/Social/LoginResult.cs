@@ -5,25 +5,25 @@ namespace Native.Entities.Resp.Social
     /// <summary>
     /// Field names, including snake_case ones, must match the reply keys to be filled.
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class LoginResult {
         public Baseinfo baseInfo;
         public int server_time;
         public awsToken aws_token;
         public UserInfo userInfo;
     }
-    [System.Serializable]
+    [global::System.Serializable]
     public class Baseinfo{
         public List<string> hwandroid_config;
         public configfile config_file;
         public string aws_domain;
-        [System.Serializable]
+        [global::System.Serializable]
         public class configfile {
             public string url;
             public int version;
         }
     }
-    [System.Serializable]
+    [global::System.Serializable]
     public class awsToken{
         public string domain;
         public string token;
@@ -33,7 +33,7 @@ namespace Native.Entities.Resp.Social
         public string bucket;
         public string region;
         public string test;
-        [System.Serializable]
+        [global::System.Serializable]
         public class Aws{
             /// <summary>
             /// PascalCase names kept to match the reply keys.
@@ -45,7 +45,7 @@ namespace Native.Entities.Resp.Social
         }
     }
     
-    [System.Serializable]
+    [global::System.Serializable]
     public class UserInfo {
         public string token;
         public string uuid;
@@ -56,7 +56,7 @@ namespace Native.Entities.Resp.Social
         public Extra_Data extra_data;
         public int create_time;
     }
-    [System.Serializable]
+    [global::System.Serializable]
     public class Extra_Data {
         public string file_time;
         public string cover_file;
