@@ -1,0 +1,66 @@
+// Stand-in for UnityEngine's Animator and HumanBodyBones (Unity engine, not available here): no animation
+// runs; it keeps the bones a host assigns, the state last played and the parameters set.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum HumanBodyBones
+    {
+        Hips = 0,
+        LeftUpperLeg = 1,
+        RightUpperLeg = 2,
+        LeftLowerLeg = 3,
+        RightLowerLeg = 4,
+        LeftFoot = 5,
+        RightFoot = 6,
+        Spine = 7,
+        Neck = 9,
+        Head = 10,
+        LeftUpperArm = 13,
+        RightUpperArm = 14,
+        LeftLowerArm = 15,
+        RightLowerArm = 16,
+        LeftHand = 17,
+        RightHand = 18,
+        LeftToes = 19,
+        RightToes = 20,
+        LeftEye = 21,
+        RightEye = 22,
+        LeftThumbIntermediate = 25,
+        LeftMiddleProximal = 30,
+        RightThumbIntermediate = 40,
+        RightMiddleProximal = 45,
+        LastBone = 55,
+    }
+
+    public class Animator : Behaviour
+    {
+        [SerializeField] private Transform[] m_Bones = new Transform[(int)HumanBodyBones.LastBone];
+        private readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
+
+        /// <summary>Stand-in only: the state last passed to Play.</summary>
+        public string currentState { get; private set; }
+
+        /// <summary>Stand-in only: the host maps a humanoid bone to a Transform of the model, as an avatar would.</summary>
+        public void SetBoneTransform(HumanBodyBones humanBoneId, Transform bone) => m_Bones[(int)humanBoneId] = bone;
+
+        public Transform GetBoneTransform(HumanBodyBones humanBoneId) => m_Bones[(int)humanBoneId];
+
+        public void Play(string stateName) => currentState = stateName;
+
+        public void SetBool(string name, bool value) => m_Parameters[name] = value;
+
+        public void SetFloat(string name, float value) => m_Parameters[name] = value;
+
+        public void SetInteger(string name, int value) => m_Parameters[name] = value;
+
+        /// <summary>A trigger is a bool parameter that stays set until a transition uses it; none runs here.</summary>
+        public void SetTrigger(string name) => m_Parameters[name] = true;
+
+        public bool GetBool(string name) => m_Parameters.TryGetValue(name, out var v) && (bool)v;
+
+        public float GetFloat(string name) => m_Parameters.TryGetValue(name, out var v) ? (float)v : 0f;
+
+        public int GetInteger(string name) => m_Parameters.TryGetValue(name, out var v) ? (int)v : 0;
+    }
+}
