@@ -9,18 +9,10 @@ namespace UnityEngine
     {
         internal byte[] m_Data;
 
-        public int count { get; }
-
-        public int stride { get; }
-
         public ComputeBuffer(int count, int stride)
         {
-            this.count = count;
-            this.stride = stride;
             m_Data = new byte[count * stride];
         }
-
-        public bool IsValid() => m_Data != null;
 
         private static Span<byte> Bytes(Array data) =>
             MemoryMarshal.CreateSpan(ref MemoryMarshal.GetArrayDataReference(data), data.Length * Marshal.SizeOf(data.GetType().GetElementType()));

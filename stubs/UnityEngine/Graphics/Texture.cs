@@ -22,8 +22,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public RenderTextureFormat format { get; }
-
         public bool enableRandomWrite { get; set; }
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.ARGB32)
@@ -34,7 +32,6 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.format = format;
         }
 
         /// <summary>There is no GPU surface to create or free.</summary>

@@ -9,15 +9,12 @@ namespace UnityEngine
     {
         private Color32[] m_Pixels;
 
-        public TextureFormat format { get; }
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {
         }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
-            format = textureFormat;
             Resize(width, height);
         }
 

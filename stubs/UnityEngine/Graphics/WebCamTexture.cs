@@ -11,8 +11,6 @@ namespace UnityEngine
     {
         public static WebCamDevice[] devices => new[] { new WebCamDevice { name = "Stand-in Camera" } };
 
-        public string deviceName { get; }
-
         public bool isPlaying { get; private set; }
 
         public bool didUpdateThisFrame => isPlaying;
@@ -21,7 +19,6 @@ namespace UnityEngine
 
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight)
         {
-            this.deviceName = deviceName;
             width = requestedWidth;
             height = requestedHeight;
         }
