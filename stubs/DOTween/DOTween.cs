@@ -1,6 +1,5 @@
 // Stand-in for DOTween's entry points and shortcuts (Demigiant asset, not available here): a hidden
 // GameObject made on first use advances every running tween by Time.deltaTime in its Update.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
