@@ -7,10 +7,16 @@ namespace UnityEngine
     {
         public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
+        public const float PI = MathF.PI;
 
         public static float Abs(float f) => MathF.Abs(f);
         public static float Sin(float f) => MathF.Sin(f);
         public static float Atan(float f) => MathF.Atan(f);
+        public static float Atan2(float y, float x) => MathF.Atan2(y, x);
+        public static float Asin(float f) => MathF.Asin(f);
+        public static float Exp(float power) => MathF.Exp(power);
+        public static int RoundToInt(float f) => (int)MathF.Round(f);
+        public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Pow(float f, float p) => MathF.Pow(f, p);
         public static int CeilToInt(float f) => (int)MathF.Ceiling(f);

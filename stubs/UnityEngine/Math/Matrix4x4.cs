@@ -25,6 +25,10 @@ namespace UnityEngine
             set => Unsafe.Add(ref m00, row + column * 4) = value;
         }
 
+        public static Matrix4x4 identity => new Matrix4x4(new Vector4(1, 0, 0, 0), new Vector4(0, 1, 0, 0), new Vector4(0, 0, 1, 0), new Vector4(0, 0, 0, 1));
+
+        public static Matrix4x4 Translate(Vector3 v) => TRS(v, Quaternion.identity, Vector3.one);
+
         // Translation, rotation and scale: scales first, then rotates, then translates.
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {

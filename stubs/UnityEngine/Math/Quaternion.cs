@@ -21,6 +21,8 @@ namespace UnityEngine
         public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
         // Rotates z degrees around z, then x around x, then y around y.
+        public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
+
         public static Quaternion Euler(Vector3 euler)
         {
             float h = Mathf.Deg2Rad * 0.5f;
