@@ -1,4 +1,5 @@
 using System;
+using Components;
 using Components.Framework;
 using Tools.Components.Extensions;
 using UnityEngine;

@@ -1,3 +1,4 @@
+using Components;
 using Components.Framework;
 using Components.Framework.ECS;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Components;
 using Components.Extensions;
 using Components.Framework;
 using Tools.Components.Extensions;

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Preloaded from Preload/DSLManager by GameArchitecture.
+/// </summary>
+public class DSLManager : MonoBehaviour
+{
+}

@@ -1,0 +1,9 @@
+namespace Components.Framework
+{
+    /// <summary>
+    /// The UI system; GameArchitecture.Loading registers it.
+    /// </summary>
+    public class UIManager : BaseSystem
+    {
+    }
+}
