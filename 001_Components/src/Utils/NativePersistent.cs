@@ -34,14 +34,21 @@ namespace Components.Utils
         public static T DeSerialise<T>(string path)
         {
             string text = File.ReadAllText(path);
+            T result;
             try
             {
-                return UltimateJson.JsonObject.Deserialise<T>(text);
+                result = UltimateJson.JsonObject.Deserialise<T>(text);
             }
             catch (Exception ex) when (!(ex is FormatException))
             {
                 throw new FormatException("Unreadable content in " + path, ex);
             }
+            // An empty file reads as null.
+            if (result == null)
+            {
+                throw new FormatException("No " + typeof(T).Name + " in " + path);
+            }
+            return result;
         }
 
         public static void DeleteFile(string path)
