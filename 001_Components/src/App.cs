@@ -1,6 +1,5 @@
 using Components.Framework;
 using Components.Framework.ECS;
-using UnityEngine.SceneManagement;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

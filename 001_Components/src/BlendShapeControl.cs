@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Components.Logger;
 using UnityEngine;
 using Components.Framework.ECS;
-using Ookii.Dialogs;
 using Components.Serializable;
 
 public class BlendShapeControl : Entity

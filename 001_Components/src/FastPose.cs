@@ -1,4 +1,3 @@
-using Unity.Jobs;
 using Unity.Collections;
 using Unity.Mathematics;
 using UnityEngine;

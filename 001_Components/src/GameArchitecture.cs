@@ -5,7 +5,6 @@ using Random = UnityEngine.Random;
 using Components.Framework.ECS;
 using Components.Extensions;
 using System.Collections;
-using UnityEngine.SceneManagement;
 using System.Collections.Generic;
 
 public class GameArchitecture : ArchitectureBase

@@ -3,7 +3,6 @@ using UnityEngine;
 using Components.Framework;
 using Components.Framework.ECS;
 using RenderHeads.Media.AVProVideo;
-using Components.Framework.Message;
 using UnityEngine.Events;
 using Components.Extensions;
 

@@ -1,9 +1,7 @@
 using Components.Framework;
 using Components.Framework.ECS;
 using System.Collections.Generic;
-using ARKit.Image;
 
-using Tools.CV.Extensions;
 using Tools.Components.Extensions;
 
 using System.Collections;

@@ -2,7 +2,6 @@ using Components.Framework;
 using Components.Framework.ECS;
 using Components.Singleton;
 using DG.Tweening;
-using DG.Tweening.Plugins.Options;
 using Tools.Res;
 using UnityEngine;
 

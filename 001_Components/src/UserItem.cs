@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityTimer;
 
 public class UserItem : Entity
 {
