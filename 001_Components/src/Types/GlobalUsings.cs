@@ -1,0 +1,2 @@
+// Landmark coordinate: the same type as Vector4 (16-byte stride in the GPU buffers).
+global using Vec4 = UnityEngine.Vector4;

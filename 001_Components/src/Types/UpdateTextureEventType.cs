@@ -1,0 +1,9 @@
+/// <summary>
+/// Stage of a texture source carried by UpdateTextureEvent.
+/// </summary>
+public enum UpdateTextureEventType
+{
+    FrameUpdate,
+    FirstFrameReady,
+    Finished
+}
