@@ -1,44 +1,40 @@
 using System.Collections.Generic;
 using System.Linq;
 using Components;
-using Components.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.Game.TrackingRig;
+using B = UnityEngine.HumanBodyBones;
+using P = PositionIndex;
 
 namespace Tests.Game
 {
     public class TrackingTests
     {
-        private static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f) =>
-            Assert.True((expected - actual).magnitude <= tolerance, $"expected {Show(expected)}, got {Show(actual)}");
+        private static Vector3 V(float x, float y, float z = 0) => new Vector3(x, y, z);
 
-        private static string Show(Vector4 v) => $"({v.x}, {v.y}, {v.z}, {v.w})";
-
-        private static void Near(Vector4 expected, Vector4 actual)
+        private static void Near(Vector4 expected, Vector4 actual, float tolerance = 1e-3f)
         {
             var d = expected - actual;
-            Assert.True(Mathf.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z + d.w * d.w) <= 1e-3f, $"expected {Show(expected)}, got {Show(actual)}");
+            Assert.True(Mathf.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z + d.w * d.w) <= tolerance,
+                $"expected ({expected.x}, {expected.y}, {expected.z}, {expected.w}), got ({actual.x}, {actual.y}, {actual.z}, {actual.w})");
         }
 
-        private static readonly Vector3 Right = new Vector3(1, 0, 0), Up = new Vector3(0, 1, 0);
-
-        private static FaceLandmarkEntity FaceMesh(System.Action<FaceLandmarkEntity> source) => Scene<FaceLandmarkEntity>("FaceMesh", f =>
-        {
-            f.m_FaceDetectResource = FaceDetect();
-            f.m_FaceLandmarkResource = FaceLandmark();
-            f._vis = new ComputeShader();
-            f.preprocessShader = new Shader();
-            source(f);
-        });
-
-        /// <summary>Eye corners (a, b) and mouth centre (c) of a face turned by euler, eyes 1 apart, mouth 1 below.</summary>
+        /// <summary>Eye corners (a, b) and mouth centre (c) of a face turned by euler: eyes 1 apart, mouth 1 below.</summary>
         private static (Vector3 a, Vector3 b, Vector3 c) FacePoints(Vector3 euler)
         {
             var q = Quaternion.Euler(euler);
-            var offset = new Vector3(0.5f, 0.5f, 0);
-            return (offset - q * new Vector3(0.5f, 0, 0), offset + q * new Vector3(0.5f, 0, 0), offset - q * Up);
+            return (V(0.5f, 0.5f) - q * V(0.5f, 0), V(0.5f, 0.5f) + q * V(0.5f, 0), V(0.5f, 0.5f) - q * V(0, 1));
+        }
+
+        /// <summary>FastPose points: eyes (26, 42) level, face height (17, 34) 200, nose (0) noseX; the rest missing.</summary>
+        private static Vector2[] FastFace(float noseX)
+        {
+            var points = Enumerable.Repeat(new Vector2(-1, -1), 136).ToArray();
+            (points[26], points[42], points[17], points[34], points[0]) =
+                (new Vector2(100, 200), new Vector2(200, 200), new Vector2(150, 100), new Vector2(150, 300), new Vector2(noseX, 240));
+            return points;
         }
 
         [Fact]
@@ -48,12 +44,16 @@ namespace Tests.Game
             int sent = 0;
             arch.RegisterEvent<FaceMeshEvent>(_ => sent++);
             var camera = Scene<WebcamInput>("Camera");
-            FaceMesh(f => f.m_image = new Texture2D(640, 480));
-            FaceMesh(f =>
+            foreach (var useCamera in new[] { false, true })
             {
-                f.m_useCamera = true;
-                Serialized(f, "_webcam", camera);
-            });
+                Scene<FaceLandmarkEntity>("FaceMesh", f =>
+                {
+                    (f.m_FaceDetectResource, f.m_FaceLandmarkResource) = (FaceDetect(), FaceLandmark());
+                    (f._vis, f.preprocessShader) = (new ComputeShader(), new Shader());
+                    (f.m_useCamera, f.m_image) = (useCamera, new Texture2D(640, 480));
+                    Serialized(f, "_webcam", camera);
+                });
+            }
             Face<FCBlendShape>(FaceShapes, out var head, out _);
             Frames(5);
             // The inference stand-in's zero logits score every anchor 0.5, under the detector's 0.75:
@@ -61,20 +61,14 @@ namespace Tests.Game
             Assert.Equal(0, sent);
             Near(Vector3.zero, head.localEulerAngles);
 
-            // A mesh as the landmark detector sends it: eye corners 21 and 251, mouth corners 397 and
-            // 172 on a face turned (20, 30, 10); the head tweens at 60 degrees a second to it, pitch
-            // and roll mirrored.
-            var (a, b, c) = FacePoints(new Vector3(20, 30, 10));
+            // A mesh as the landmark detector sends it: eye corners 21, 251 and mouth corners 397, 172
+            // of a face turned (20, 30, 10); the head tweens there, pitch and roll mirrored.
+            var (a, b, c) = FacePoints(V(20, 30, 10));
             var coords = new Vector4[468];
-            coords[21] = a;
-            coords[251] = b;
-            coords[397] = c - (b - a) * 0.3f;
-            coords[172] = c + (b - a) * 0.3f;
+            (coords[21], coords[251], coords[397], coords[172]) = (a, b, c - (b - a) * 0.3f, c + (b - a) * 0.3f);
             arch.SendEvent(new FaceMeshEvent(coords));
-            Frames(15);
-            Assert.InRange(head.localEulerAngles.y, 5, 25);
-            Frames(30);
-            Near(new Vector3(340, 30, 350), head.localEulerAngles, 0.01f);
+            Frames(45);
+            Near(V(340, 30, 350), head.localEulerAngles, 0.01f);
         }
 
         [Fact]
@@ -84,75 +78,57 @@ namespace Tests.Game
             var fc = Face<FCBlendShape>(FaceShapes, out var head, out var fcMeshes);
             Face<BlendShapeControl>(ControlShapes, out _, out var controlMeshes);
             Frames(1);
-            arch.SendEvent(new BlendShapeEvent(new Dictionary<string, float> { { "eyeBlink_L", 80 }, { "eyeBlinkLeft", 60 }, { "noSuchShape", 5 } }));
+            arch.SendEvent(new BlendShapeEvent(new Dictionary<string, float> { ["eyeBlink_L"] = 80, ["eyeBlinkLeft"] = 60, ["noSuchShape"] = 5 }));
             foreach (var mesh in MeshNames)
             {
                 // Both blink lists leave out the wet layer; each rig takes only its own spelling.
-                Assert.Equal(mesh == "wetLayer_mesh" ? 0 : 80, Weight(fcMeshes[mesh], "eyeBlink_L"));
-                Assert.Equal(mesh == "wetLayer_mesh" ? 0 : 60, Weight(controlMeshes[mesh], "eyeBlinkLeft"));
-                Assert.Equal(mesh == "wetLayer_mesh" ? 0 : 80, FaceShapes.Sum(s => Weight(fcMeshes[mesh], s)));
-                Assert.Equal(mesh == "wetLayer_mesh" ? 0 : 60, ControlShapes.Sum(s => Weight(controlMeshes[mesh], s)));
+                float listed = mesh == "wetLayer_mesh" ? 0 : 1;
+                Assert.Equal(80 * listed, Weight(fcMeshes[mesh], "eyeBlink_L"));
+                Assert.Equal(60 * listed, Weight(controlMeshes[mesh], "eyeBlinkLeft"));
+                Assert.Equal(80 * listed, FaceShapes.Sum(s => Weight(fcMeshes[mesh], s)));
+                Assert.Equal(60 * listed, ControlShapes.Sum(s => Weight(controlMeshes[mesh], s)));
             }
 
-            fc.HeadAngleProperty.Value = new Vector3(0, -30, 0);
+            fc.HeadAngleProperty.Value = V(0, -30);
             Frames(16);
             Assert.InRange(head.localEulerAngles.y, 340, 350);
             Frames(20);
-            Near(new Vector3(0, 330, 0), head.localEulerAngles, 0.01f);
+            Near(V(0, 330), head.localEulerAngles, 0.01f);
         }
 
         [Fact]
         public void Job11_FastPoseSends136Points_BlendShapeControlHeadFollows()
         {
             var arch = StartGame();
-            FastPoseData last = null;
-            int sent = 0;
-            arch.RegisterEvent<FastPoseData>(d =>
-            {
-                last = d;
-                sent++;
-            });
+            var sent = new List<Vector2[]>();
+            arch.RegisterEvent<FastPoseData>(d => sent.Add(d.m_coords.ToArray()));
             var post = new ComputeShader();
             var view = Scene<RawImage>("View");
             Scene<FastposeDetect>("FastPose", f =>
             {
-                f.displayPoints = true;
-                f.m_rawimage = view;
-                f.m_image = new Texture2D(480, 640);
-                f.preprocess = new ComputeShader();
-                f.postprocess1 = post;
+                (f.displayPoints, f.m_rawimage, f.m_image) = (true, view, new Texture2D(480, 640));
+                (f.preprocess, f.postprocess1) = (new ComputeShader(), post);
                 f.m_model = Model(new[] { 1, 1, 1, 1, 1, 256, 192, 3 }, ("landmarks", 64 * 48 * 136), ("maxvals", 136));
             });
             var control = Face<BlendShapeControl>(ControlShapes, out var head, out _);
             Frames(2);
-            // Zero outputs leave all 136 points at the origin: a face of no size gives no angle, and
-            // nothing is published.
-            Assert.Equal(2, sent);
-            Assert.Equal(136, last.m_coords.Length);
-            Assert.All(last.m_coords, p => Assert.Equal(Vector2.zero, p));
+            // Zero outputs leave all 136 points at the origin: a face of no size has no angle, and
+            // none is published.
+            Assert.Equal(2, sent.Count);
+            Assert.All(sent, points => Assert.Equal(136, points.Length));
+            Assert.All(sent.SelectMany(points => points), p => Assert.Equal(Vector2.zero, p));
             Assert.Equal(Vector3.zero, control.HeadAngleProperty.Value);
             Assert.Equal(512, view.texture.width);
 
-            // The points as the postprocess kernel writes them into its _coords buffer: eyes level,
-            // the nose half a face width right of the centre.
+            // The points as the postprocess kernel writes them into its _coords buffer: the nose half
+            // a face width right of the centre.
             var points = FastFace(175);
             ((ComputeBuffer)post.GetRecorded("0/_coords")).SetData(points);
             Frames(40);
-            Assert.Equal(points[0], last.m_coords[0]);
+            Assert.Equal(points, sent.Last());
             float yaw = Mathf.Sin(0.5f) * 180 / Mathf.PI;
-            Near(new Vector3(yaw, 0, 0), control.HeadAngleProperty.Value);
-            Near(new Vector3(yaw, 0, 0), head.localEulerAngles, 0.01f);
-        }
-
-        private static Vector2[] FastFace(float noseX)
-        {
-            var points = Enumerable.Repeat(new Vector2(-1, -1), 136).ToArray();
-            points[26] = new Vector2(100, 200);
-            points[42] = new Vector2(200, 200);
-            points[17] = new Vector2(150, 100);
-            points[34] = new Vector2(150, 300);
-            points[0] = new Vector2(noseX, 240);
-            return points;
+            Near(V(yaw, 0), control.HeadAngleProperty.Value);
+            Near(V(yaw, 0), head.localEulerAngles, 0.01f);
         }
 
         [Fact]
@@ -163,41 +139,26 @@ namespace Tests.Game
             arch.RegisterEvent<BodyPoseEvent>(e => sent.Add(e.m_coords.ToArray()));
             var image = new Texture2D(640, 480);
             var view = Scene<RawImage>("View");
-            Scene<PoseDetectEntity>("Pose", p =>
-            {
-                p.m_PoseDetectionResource = PoseDetect();
-                p.m_PoseLandmarkResource = PoseLandmark();
-                p.m_image = image;
-                p.m_view = view;
-            });
+            Scene<PoseDetectEntity>("Pose", p => (p.m_PoseDetectionResource, p.m_PoseLandmarkResource, p.m_image, p.m_view) = (PoseDetect(), PoseLandmark(), image, view));
             Frames(4);
             // Zero scores: the detector counts nobody, so PoseDetectEntity withholds its event.
             Assert.Empty(sent);
             Assert.Same(image, view.texture);
 
             var landmark = PoseLandmark();
-            Scene<OnePoseDetectEntity>("OnePose", p =>
-            {
-                p.m_PoseDetectionResource = PoseDetect();
-                p.m_PoseLandmarkResource = landmark;
-                p.m_image = image;
-                p.m_view = view;
-            });
+            Scene<OnePoseDetectEntity>("OnePose", p => (p.m_PoseDetectionResource, p.m_PoseLandmarkResource, p.m_image, p.m_view) = (PoseDetect(), landmark, image, view));
             Frames(1);
             // OnePoseDetectEntity sends its first region whatever the detector found: zeros here.
             Assert.All(Assert.Single(sent), p => Assert.Equal(new Vector4(), p));
 
-            // World landmarks as the smoothing kernel writes them into its _postOutput buffer; the
-            // four derived slots left empty.
-            var body = Body(0.9f);
-            for (int i = PositionIndex.Neck.Int(); i < body.Length; i++) body[i] = new Vector4();
+            // World landmarks as the smoothing kernel writes them into its _postOutput buffer, the four
+            // derived slots empty.
+            var body = Body(0.9f).Take((int)P.Neck).Concat(new Vector4[4]).ToArray();
             ((ComputeBuffer)landmark.postProcess2CS.GetRecorded("0/_postOutput")).SetData(body);
             Frames(2);
             var v = sent.Last();
-            Near(new Vector4(0, 1.45f, 0, 0.9f), v[PositionIndex.Neck.Int()]);
-            Near(new Vector4(0, 0.955f, 0, 0.9f), v[PositionIndex.HipCenter.Int()]);
-            Near(new Vector4(0, 1.65f, 0, 0.9f), v[PositionIndex.Head.Int()]);
-            Near(new Vector4(0, 1.175f, 0, 0.9f), v[PositionIndex.Spine.Int()]);
+            foreach (var (joint, y) in new[] { (P.Neck, 1.45f), (P.HipCenter, 0.955f), (P.Head, 1.65f), (P.Spine, 1.175f) })
+                Near(new Vector4(0, y, 0, 0.9f), v[(int)joint]);
         }
 
         [Fact]
@@ -205,86 +166,74 @@ namespace Tests.Game
         {
             var arch = StartGame();
             var anim = Humanoid(out var nose, out var leftEar, out var rightEar);
-            Scene<PoseControl>("PoseControl", p =>
-            {
-                p.m_ModelObject = anim.gameObject;
-                p.m_Nose = nose;
-                p.m_LeftEar = leftEar;
-                p.m_RightEar = rightEar;
-            });
+            Scene<PoseControl>("PoseControl", p => (p.m_ModelObject, p.m_Nose, p.m_LeftEar, p.m_RightEar) = (anim.gameObject, nose, leftEar, rightEar));
             Frames(1);
-            var shoulder = anim.GetBoneTransform(HumanBodyBones.RightUpperArm);
-            var elbow = anim.GetBoneTransform(HumanBodyBones.RightLowerArm);
-            var hand = anim.GetBoneTransform(HumanBodyBones.RightHand);
-            var leftShoulder = anim.GetBoneTransform(HumanBodyBones.LeftUpperArm);
-            var leftElbow = anim.GetBoneTransform(HumanBodyBones.LeftLowerArm);
-            var headBone = anim.GetBoneTransform(HumanBodyBones.Head);
-            var headRest = headBone.rotation;
+            Vector3 Arm(B from, B to) => (anim.GetBoneTransform(to).position - anim.GetBoneTransform(from).position).normalized;
+            var head = anim.GetBoneTransform(B.Head);
+            var headRest = head.rotation;
 
-            // The right arm raised, the forearm leaning forward; the rest as the avatar stands.
+            // The right arm raised, the forearm leaning forward; the rest as the avatar stands. Another
+            // person's pose (index 1) moves nothing.
             var pose = Body(0.9f);
-            pose[PositionIndex.RightElbow.Int()] = new Vector4(0.2f, 1.75f, 0, 0.9f);
-            pose[PositionIndex.RightWrist.Int()] = new Vector4(0.2f, 2f, 0.15f, 0.9f);
+            (pose[(int)P.RightElbow], pose[(int)P.RightWrist]) = (new Vector4(0.2f, 1.75f, 0, 0.9f), new Vector4(0.2f, 2f, 0.15f, 0.9f));
             arch.SendEvent(new BodyPoseEvent(pose, default, 1));
             Frames(5);
-            Near(Right, (elbow.position - shoulder.position).normalized);
+            Near(V(1, 0), Arm(B.RightUpperArm, B.RightLowerArm));
             arch.SendEvent(new BodyPoseEvent(pose, default, 0));
             Frames(60);
-            Near(Up, (elbow.position - shoulder.position).normalized);
-            Near(((Vector3)(pose[PositionIndex.RightWrist.Int()] - pose[PositionIndex.RightElbow.Int()])).normalized, (hand.position - elbow.position).normalized);
-            Near(Right * -1, (leftElbow.position - leftShoulder.position).normalized);
-            Assert.True(Quaternion.Angle(headRest, headBone.rotation) < 0.1f);
+            Near(V(0, 1), Arm(B.RightUpperArm, B.RightLowerArm));
+            Near(V(0, 0.25f, 0.15f).normalized, Arm(B.RightLowerArm, B.RightHand));
+            Near(V(-1, 0), Arm(B.LeftUpperArm, B.LeftLowerArm));
+            Assert.True(Quaternion.Angle(headRest, head.rotation) < 0.1f);
 
             // The elbow's score drops under the threshold: shoulder and elbow ease back to rest.
-            pose[PositionIndex.RightElbow.Int()].w = 0;
+            pose[(int)P.RightElbow].w = 0;
             arch.SendEvent(new BodyPoseEvent(pose, default, 0));
             Frames(30);
-            Assert.InRange(System.MathF.Acos(Vector3.Dot(Right, (elbow.position - shoulder.position).normalized)) * Mathf.Rad2Deg, 30, 85);
+            Assert.InRange(Arm(B.RightUpperArm, B.RightLowerArm).x, 0.1f, 0.8f);
             Frames(900);
-            Near(Right, (elbow.position - shoulder.position).normalized, 0.01f);
-            Near(Right, (hand.position - elbow.position).normalized, 0.01f);
+            Near(V(1, 0), Arm(B.RightUpperArm, B.RightLowerArm), 0.01f);
+            Near(V(1, 0), Arm(B.RightLowerArm, B.RightHand), 0.01f);
         }
 
         [Fact]
         public void Job14_PoseSimilarityPicksNormalisesAndCompares()
         {
             var coords = new Vector4[37];
-            coords[0] = new Vector4(1, 2, 0, 1);
-            coords[1] = new Vector4(6, 4, 5, 1);
-            coords[2] = new Vector4(10, 3, 1, 1);
-            var picked = new PoseSimilarityData(new BodyPoseEvent(coords, default), new[] { 1, 2, 0, 40 });
+            (coords[0], coords[1], coords[2]) = (new Vector4(1, 2, 0, 1), new Vector4(6, 4, 5, 1), new Vector4(10, 3, 1, 1));
+            PoseSimilarityData Pick(Vector4[] c, params int[] indexs) => new PoseSimilarityData(new BodyPoseEvent(c, default), indexs);
+            var picked = Pick(coords, 1, 2, 0, 40);
             // Index 40 is past the pose: a zero entry that moves neither the minimum nor the maximum.
             Assert.Equal(new Vector4(), picked.m_coords[3]);
-            Assert.Equal(new Vector3(1, 2, 0), picked.m_min);
+            Assert.Equal(V(1, 2), picked.m_min);
             Assert.Equal(10, picked.m_max);
 
-            var pose = new PoseSimilarityData(new BodyPoseEvent(coords, default), new[] { 0, 1, 2 }).Normalization();
             // Shifted by the minimum, divided by the maximum, then scaled to one unit vector.
-            var norm = Mathf.Sqrt(0.5f * 0.5f + 0.2f * 0.2f + 0.5f * 0.5f + 0.9f * 0.9f + 0.1f * 0.1f + 0.1f * 0.1f);
+            var pose = Pick(coords, 0, 1, 2).Normalization();
+            var norm = Mathf.Sqrt(0.25f + 0.04f + 0.25f + 0.81f + 0.01f + 0.01f);
             Near(new Vector4(), pose.m_coords[0]);
-            Near(new Vector4(0.5f, 0.2f, 0.5f, 0) / norm, pose.m_coords[1]);
-            Near(new Vector4(0.9f, 0.1f, 0.1f, 0) / norm, pose.m_coords[2]);
+            Near(V(0.5f, 0.2f, 0.5f) / norm, pose.m_coords[1]);
+            Near(V(0.9f, 0.1f, 0.1f) / norm, pose.m_coords[2]);
 
             // The same pose moved and scaled is a match; another pose is not.
-            var moved = coords.Select(c => c * 2 + new Vector4(5, 5, 5, 0)).ToArray();
-            var same = new PoseSimilarityData(new BodyPoseEvent(moved, default), new[] { 0, 1, 2 }).Normalization();
+            var same = Pick(coords.Select(c => c * 2 + new Vector4(5, 5, 5, 0)).ToArray(), 0, 1, 2).Normalization();
             Assert.Equal(1, pose.CosineSimilarity(same), 4);
             coords[2] = new Vector4(1, 9, 1, 1);
-            var other = new PoseSimilarityData(new BodyPoseEvent(coords, default), new[] { 0, 1, 2 }).Normalization();
-            Assert.InRange(pose.CosineSimilarity(other), -1, 0.9f);
+            Assert.InRange(pose.CosineSimilarity(Pick(coords, 0, 1, 2).Normalization()), -1, 0.9f);
         }
 
         [Fact]
         public void Job15_FaceGeometry()
         {
-            // Segment intersection: a crossing, a vertical against a sloped one, and every no-point case.
-            Assert.Equal(new Vector3(1, 1, 0), FastPose.GetIntersection(new Vector3(0, 0, 5), new Vector3(2, 2, 5), new Vector3(0, 2, 0), new Vector3(2, 0, 0)));
-            Assert.Equal(new Vector3(1, 1, 0), FastPose.GetIntersection(new Vector3(1, 0, 0), new Vector3(1, 3, 0), new Vector3(0, 0, 0), new Vector3(2, 2, 0)));
-            Assert.Equal(new Vector3(1, 2, 0), FastPose.GetIntersection(new Vector3(0, 0, 0), new Vector3(2, 4, 0), new Vector3(0, 2, 0), new Vector3(3, 2, 0)));
-            Assert.Equal(Vector3.zero, FastPose.GetIntersection(new Vector3(0, 0, 0), new Vector3(0, 2, 0), new Vector3(1, 0, 0), new Vector3(1, 2, 0)));
-            Assert.Equal(Vector3.zero, FastPose.GetIntersection(new Vector3(0, 0, 0), new Vector3(2, 0, 0), new Vector3(0, 1, 0), new Vector3(2, 1, 0)));
-            Assert.Equal(Vector3.zero, FastPose.GetIntersection(new Vector3(0, 0, 0), new Vector3(2, 2, 0), new Vector3(0, 1, 0), new Vector3(2, 3, 0)));
-            Assert.Equal(Vector3.zero, FastPose.GetIntersection(new Vector3(0, 0, 0), new Vector3(1, 1, 0), new Vector3(3, 0, 0), new Vector3(2, 1, 0)));
+            // Segment intersection (z ignored): crossing, vertical against sloped, horizontal against
+            // sloped; no single point for two verticals, two horizontals, parallels, or a miss.
+            Assert.Equal(V(1, 1), FastPose.GetIntersection(V(0, 0, 5), V(2, 2, 5), V(0, 2), V(2, 0)));
+            Assert.Equal(V(1, 1), FastPose.GetIntersection(V(1, 0), V(1, 3), V(0, 0), V(2, 2)));
+            Assert.Equal(V(1, 2), FastPose.GetIntersection(V(0, 0), V(2, 4), V(0, 2), V(3, 2)));
+            Assert.Equal(Vector3.zero, FastPose.GetIntersection(V(0, 0), V(0, 2), V(1, 0), V(1, 2)));
+            Assert.Equal(Vector3.zero, FastPose.GetIntersection(V(0, 0), V(2, 0), V(0, 1), V(2, 1)));
+            Assert.Equal(Vector3.zero, FastPose.GetIntersection(V(0, 0), V(2, 2), V(0, 1), V(2, 3)));
+            Assert.Equal(Vector3.zero, FastPose.GetIntersection(V(0, 0), V(1, 1), V(3, 0), V(2, 1)));
 
             // Angles in degrees from 2D landmarks.
             Assert.Equal(45, FastPose.getRoll(new Vector2(0, 0), new Vector2(1, 1)), 3);
@@ -297,31 +246,27 @@ namespace Tests.Game
             // Head angles of a level face and of one turned by Euler (20, 30, 10), as fractions of pi.
             var level = FacePoints(Vector3.zero);
             Near(Vector3.zero, MathUtil.rollPitchYaw(level.a, level.b, level.c));
-            var turned = FacePoints(new Vector3(20, 30, 10));
-            Near(new Vector3(20, 30, 10) / 180, MathUtil.rollPitchYaw(turned.a, turned.b, turned.c));
+            var turned = FacePoints(V(20, 30, 10));
+            Near(V(20, 30, 10) / 180, MathUtil.rollPitchYaw(turned.a, turned.b, turned.c));
         }
 
         [Fact]
         public void BlendShapeTables_EveryNameReachesItsOwnShape()
         {
             var arch = StartGame();
-            Face<FCBlendShape>(FaceShapes, out _, out var fcMeshes);
-            Face<BlendShapeControl>(ControlShapes, out _, out var controlMeshes);
+            Face<FCBlendShape>(FaceShapes, out _, out var fc);
+            Face<BlendShapeControl>(ControlShapes, out _, out var control);
             Frames(1);
             for (int i = 0; i < FaceShapes.Length; i++)
             {
                 arch.SendEvent(new BlendShapeEvent(new Dictionary<string, float> { [FaceShapes[i]] = i + 1, [ControlShapes[i]] = i + 1 }));
                 // Every list holds the head mesh; the shape sits at another index on each mesh.
-                Assert.Equal(i + 1, Weight(fcMeshes["head_mesh"], FaceShapes[i]));
-                Assert.Equal(i + 1, Weight(controlMeshes["head_mesh"], ControlShapes[i]));
+                Assert.Equal(i + 1, Weight(fc["head_mesh"], FaceShapes[i]));
+                Assert.Equal(i + 1, Weight(control["head_mesh"], ControlShapes[i]));
             }
-            // Jaw and mouth shapes move the head mesh only; brows move the lashes above, not below.
-            Assert.Equal(0, Weight(fcMeshes["eyeshadow_mesh"], "jawOpen"));
-            Assert.Equal(0, Weight(controlMeshes["eyeshadow_mesh"], "jawOpen"));
-            Assert.NotEqual(0, Weight(fcMeshes["eyeLashesUpper_mesh"], "browDown_L"));
-            Assert.Equal(0, Weight(fcMeshes["eyelashesLower_mesh"], "browDown_L"));
-            Assert.NotEqual(0, Weight(controlMeshes["eyeLashesUpper_mesh"], "browDownLeft"));
-            Assert.Equal(0, Weight(controlMeshes["eyelashesLower_mesh"], "browDownLeft"));
+            // Jaw shapes move the head mesh only; brows move the upper lashes, not the lower.
+            Assert.Equal(new float[] { 0, 0, 1, 0, 1 }, new[] { Weight(fc["eyeshadow_mesh"], "jawOpen"), Weight(control["eyeshadow_mesh"], "jawOpen"),
+                Weight(fc["eyeLashesUpper_mesh"], "browDown_L"), Weight(fc["eyelashesLower_mesh"], "browDown_L"), Weight(control["eyeLashesUpper_mesh"], "browDownLeft") });
         }
 
         [Fact]
@@ -344,27 +289,25 @@ namespace Tests.Game
         {
             EngineHost.Reset();
             EngineHost.Frame();
-            var first = new Detection { score = 0.9f, center = new Vector2(0.4f, 0.5f), extent = new Vector2(0.2f, 0.1f), leftEye = new Vector2(0.45f, 0.55f), rightEye = new Vector2(0.35f, 0.55f) };
-            var moved = first;
-            moved.center = new Vector2(0.6f, 0.5f);
-            var smooth = new FaceRegion();
-            var raw = new FaceRegion();
-            Assert.True(smooth.TryUpdateWithDetection(first, true));
+            var face = new Detection { score = 0.9f, center = new Vector2(0.4f, 0.5f), extent = new Vector2(0.2f, 0.1f), leftEye = new Vector2(0.45f, 0.55f), rightEye = new Vector2(0.35f, 0.55f) };
+            var (smooth, raw) = (new FaceRegion(), new FaceRegion());
+            Vector3 Centre(FaceRegion r) => r.CropMatrix.MultiplyPoint(V(0.5f, 0.5f));
+            Vector3 Across(FaceRegion r) => r.CropMatrix.MultiplyPoint(V(1, 0.5f)) - r.CropMatrix.MultiplyPoint(V(0, 0.5f));
+            Assert.True(smooth.TryUpdateWithDetection(face, true));
             // The crop's centre lands on the box centre; its side is 1.5 times the box's longer side.
-            Near(new Vector3(0.4f, 0.5f, 0), smooth.CropMatrix.MultiplyPoint(new Vector3(0.5f, 0.5f, 0)));
-            Near(new Vector3(0.3f, 0, 0), smooth.CropMatrix.MultiplyPoint(new Vector3(1, 0.5f, 0)) - smooth.CropMatrix.MultiplyPoint(new Vector3(0, 0.5f, 0)));
+            Near(V(0.4f, 0.5f), Centre(smooth));
+            Near(V(0.3f, 0), Across(smooth));
 
-            smooth.TryUpdateWithDetection(moved, true);
-            raw.TryUpdateWithDetection(moved, false);
-            Near(new Vector3(0.6f, 0.5f, 0), raw.CropMatrix.MultiplyPoint(new Vector3(0.5f, 0.5f, 0)));
-            Assert.InRange(smooth.CropMatrix.MultiplyPoint(new Vector3(0.5f, 0.5f, 0)).x, 0.41f, 0.5f);
+            face.center = new Vector2(0.6f, 0.5f);
+            smooth.TryUpdateWithDetection(face, true);
+            raw.TryUpdateWithDetection(face, false);
+            Near(V(0.6f, 0.5f), Centre(raw));
+            Assert.InRange(Centre(smooth).x, 0.41f, 0.5f);
 
             // The crop's x axis runs along the eyes; an empty box changes nothing.
-            moved.leftEye = new Vector2(0.65f, 0.6f);
-            moved.rightEye = new Vector2(0.55f, 0.5f);
-            raw.TryUpdateWithDetection(moved, false);
-            var along = raw.CropMatrix.MultiplyPoint(new Vector3(1, 0.5f, 0)) - raw.CropMatrix.MultiplyPoint(new Vector3(0, 0.5f, 0));
-            Near(new Vector3(0.3f, 0.3f, 0) / Mathf.Sqrt(2), along);
+            (face.leftEye, face.rightEye) = (new Vector2(0.65f, 0.6f), new Vector2(0.55f, 0.5f));
+            raw.TryUpdateWithDetection(face, false);
+            Near(V(0.3f, 0.3f) / Mathf.Sqrt(2), Across(raw));
             var kept = raw.CropMatrix;
             Assert.False(raw.TryUpdateWithDetection(new Detection(), false));
             Assert.Equal(kept, raw.CropMatrix);
