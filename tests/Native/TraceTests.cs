@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using Native;
+using Native.Entities.Base;
+using Native.Entities.Common;
+using Native.Entities.Resp.Ad;
+using Native.Platform;
+using UltimateJson;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Native
+{
+    /// <summary>Revenue tracing of shown ads; the host never fills one, so the shows come straight to the tracer.</summary>
+    public class TraceTests
+    {
+        private static void Show(AdDetail ad)
+        {
+            ad.e = "showadsuc";
+            NativeSDK.Instance.AdSDK.Tracer.traceAdLog(new BaseResponse<AdDetail> { code = "1", data = ad });
+        }
+
+        private static void StartDailyWindow(long agoMs) =>
+            PlayerPrefs.SetString("ad_daytime_start", (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - agoMs).ToString());
+
+        [Fact]
+        public void InlandGearsFireOnceAndResetAfterTheDailyWindow()
+        {
+            AndroidHost.Start();
+            var events = new List<Dictionary<string, object>>();
+            StartDailyWindow(0);
+            // sv gears follow the daily total, sv_daily gears the single one.
+            NativeSDK.Instance.initAdConfig(new AdConfig { submitPriceArray = new[] { 1f, 4f }, submitDailyPriceArray = new[] { 2f }, submitDailyTime = 3600 },
+                list => events.AddRange(list ?? new List<Dictionary<string, object>>()));
+
+            Show(new AdDetail { adType = "BANNER", price = 1.5f });
+            Assert.Equal(1.5f, Assert.Single(events)["daily_event_val"]);
+            Show(new AdDetail { adType = "BANNER", price = 1f });
+            Assert.Equal(2, events.Count);
+            Assert.Equal(2.5f, events[1]["event_val"]);
+            Show(new AdDetail { adType = "BANNER", price = 0.25f });
+            Assert.Equal(2, events.Count);
+
+            StartDailyWindow(3_600_001);
+            Show(new AdDetail { adType = "BANNER", price = 0.25f });
+            Assert.Equal(2, events.Count);
+            Assert.Equal((0f, 3f, 3f), (PlayerPrefs.GetFloat("ad_daily_price", -1), PlayerPrefs.GetFloat("ad_single_price", -1), PlayerPrefs.GetFloat("ad_global_price", -1)));
+            Show(new AdDetail { adType = "BANNER", price = 1f });
+            Assert.Equal(1f, Assert.Single(events.GetRange(2, events.Count - 2))["daily_event_val"]);
+        }
+
+        [Fact]
+        public void OverseaUsesTheSavedRemoteConfigAndItsSingleThresholdFiresAndResets()
+        {
+            AndroidHost.Start(DeployEnvironment.Oversea);
+            NativeSDK.Instance.ApiEnv = ApiEnvironment.Release;
+            PlayerPrefs.SetString("fb_remote_config", JsonObject.Serialise(new AdRemoteConfig
+            {
+                cv = "cv-9", daytime = "3600", tadv = new TADV { e = "tadv_hit", v = 1f },
+                sv = new List<TADV> { new TADV { e = "daily_hit", v = 2f, fb = "fb_daily" } }
+            }));
+            StartDailyWindow(0);
+            var fetch = AndroidHost.Console(() =>
+            {
+                NativeSDK.Instance.initAdConfig(new AdConfig(), null);
+                AndroidHost.RunReplies();
+            });
+            Assert.Contains("\"callNativeMethod\":\"fetchFirebaseRemoteConfig\"", fetch);
+
+            Show(new AdDetail { value = 0.5f, currencyCode = "USD" });
+            var first = AndroidHost.Console(() => Show(new AdDetail { value = 0.75f, currencyCode = "USD" }));
+            Assert.Contains("cv=cv-9&", first);
+            Assert.Contains("e=tadv_hit&ev=1.25\\\"", first);
+            Assert.Contains("\"callNativeMethod\":\"sendTenjinLog\"", first);
+            Assert.DoesNotContain("daily_hit", first);
+            Assert.Equal(0f, PlayerPrefs.GetFloat("ad_single_price", -1));
+
+            var second = AndroidHost.Console(() => Show(new AdDetail { value = 1f, currencyCode = "USD" }));
+            Assert.Contains("e=tadv_hit&ev=1\\\"", second);
+            Assert.Contains("e=daily_hit&", second);
+            Assert.Contains("fb_daily", second);
+            var third = AndroidHost.Console(() => Show(new AdDetail { value = 0.5f, currencyCode = "USD" }));
+            Assert.DoesNotContain("daily_hit", third);
+            Assert.DoesNotContain("tadv_hit", third);
+        }
+    }
+}
