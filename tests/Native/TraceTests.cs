@@ -53,11 +53,11 @@ namespace Tests.Native
         public void OverseaUsesTheSavedRemoteConfigAndItsSingleThresholdFiresAndResets()
         {
             AndroidHost.Start(DeployEnvironment.Oversea);
-            NativeSDK.Instance.ApiEnv = ApiEnvironment.Release;
+            NativeSDK.Instance.ApiEnv = ApiEnvironment.Debug;
             PlayerPrefs.SetString("fb_remote_config", JsonObject.Serialise(new AdRemoteConfig
             {
-                cv = "cv-9", daytime = "3600", tadv = new TADV { e = "tadv_hit", v = 1f },
-                sv = new List<TADV> { new TADV { e = "daily_hit", v = 2f, fb = "fb_daily" } }
+                testCv = "cv-9", testDaytime = "3600", testTadv = new TADV { e = "tadv_hit", v = 1f },
+                testSv = new List<TADV> { new TADV { e = "daily_hit", v = 2f, fb = "fb_daily" } }
             }));
             StartDailyWindow(0);
             var fetch = AndroidHost.Console(() =>

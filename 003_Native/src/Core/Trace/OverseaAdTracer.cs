@@ -99,7 +99,7 @@ namespace Native.Core.Trace
                     var configJson = PlayerPrefs.GetString(REMOTE_CONFIG, null);
                     remoteConfig = string.IsNullOrEmpty(configJson)
                         ? null
-                        : Newtonsoft.Json.JsonConvert.DeserializeObject<AdRemoteConfig>(configJson);
+                        : JsonObject.Deserialise<AdRemoteConfig>(configJson);
                     dailyGears = convertToGear(remoteConfig);
                 }
 
