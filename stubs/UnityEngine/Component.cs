@@ -10,6 +10,12 @@ namespace UnityEngine
 
         public GameObject gameObject => m_GameObject;
 
+        public override string name
+        {
+            get => m_GameObject.name;
+            set => m_GameObject.name = value;
+        }
+
         public Transform transform => m_GameObject.transform;
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();

@@ -41,7 +41,6 @@ namespace UnityEngine
         internal void Attach(Component component)
         {
             component.m_GameObject = this;
-            component.name = name;
             m_Components.Add(component);
         }
 
@@ -54,7 +53,6 @@ namespace UnityEngine
             {
                 transform.ReplaceWith(replacement);
                 replacement.m_GameObject = this;
-                replacement.name = name;
                 m_Components[0] = replacement;
                 return replacement;
             }

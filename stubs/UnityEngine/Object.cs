@@ -13,7 +13,7 @@ namespace UnityEngine
         private readonly int m_InstanceId = ++s_NextId;
         internal bool m_Destroyed;
 
-        public string name { get; set; }
+        public virtual string name { get; set; }
 
         public int GetInstanceID() => m_InstanceId;
 
