@@ -88,8 +88,7 @@ public class VideoDetectData
                 zero.y = frameData.m_time;
                 continue;
             }
-            // This frame closes the range, but it is then dropped rather than starting a new one,
-            // because the sentinel is reset.
+            // This frame closes the range and opens the next one.
             if (zero.x >= 0f && zero.y >= 0f)
             {
                 if (zero.x == zero.y)
@@ -98,7 +97,7 @@ public class VideoDetectData
                     zero.y += 0.5f;
                 }
                 m_times.Add(new Vector2((float)((double)zero.x / m_duration), (float)((double)zero.y / m_duration)));
-                zero = new Vector2(-1f, -1f);
+                zero = new Vector2(frameData.m_time, frameData.m_time);
             }
         }
         // Flushes the range still open after the last frame.
@@ -147,7 +146,7 @@ public class VideoDetectData
                     if (vector.x >= 0f && vector.y >= 0f)
                     {
                         m_times.Add(new Vector2(vector.x, vector.y));
-                        vector = new Vector2(-1f, -1f);
+                        vector = new Vector2(frameData.m_time, frameData.m_time);
                     }
                 }
                 else
