@@ -12,18 +12,18 @@ namespace Tests.Game
     {
         /// <summary>
         /// A fresh engine with a temporary persistentDataPath (returned), booted, the Preload prefabs
-        /// registered, the scene object with App, one frame.
+        /// registered (each also given what preload adds), the scene object with App, one frame.
         /// </summary>
-        public static string Start()
+        public static string Start(Action<GameObject> preload = null)
         {
             EngineHost.Reset();
             string dir = Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
             Application.persistentDataPath = dir;
             EngineHost.Boot();
-            Prefab("Preload/DSLManager", go => go.AddComponent<DSLManager>());
-            Prefab("Preload/ECSManager", go => go.AddComponent<ECSManager>());
-            Prefab("Preload/PoolManager", go => go.AddComponent<Components.Singleton.PoolManager>());
-            Prefab("Preload/WorkQueueManager", go => go.AddComponent<WorkQueueManager>());
+            Prefab("Preload/DSLManager", go => { go.AddComponent<DSLManager>(); preload?.Invoke(go); });
+            Prefab("Preload/ECSManager", go => { go.AddComponent<ECSManager>(); preload?.Invoke(go); });
+            Prefab("Preload/PoolManager", go => { go.AddComponent<Components.Singleton.PoolManager>(); preload?.Invoke(go); });
+            Prefab("Preload/WorkQueueManager", go => { go.AddComponent<WorkQueueManager>(); preload?.Invoke(go); });
             SceneObject("App", go => go.AddComponent<App>());
             EngineHost.Frame();
             return dir;

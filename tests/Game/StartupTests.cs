@@ -18,29 +18,11 @@ namespace Tests.Game
             private void Awake() => Woken.Add(name);
         }
 
-        /// <summary>As the host starts the game: boot, the Preload prefabs, the scene object holding App, one frame.</summary>
-        private static App StartGame()
-        {
-            EngineHost.Reset();
-            Probe.Woken.Clear();
-            Application.persistentDataPath = Directory.CreateTempSubdirectory("game-tests").FullName;
-            EngineHost.Boot();
-            foreach (var type in new[] { typeof(DSLManager), typeof(ECSManager), typeof(PoolManager), typeof(WorkQueueManager) })
-            {
-                var prefab = new GameObject(type.Name);
-                EngineHost.RegisterAsset("Preload/" + type.Name, prefab);
-                prefab.AddComponent(type);
-                prefab.AddComponent<Probe>();
-            }
-            var app = new GameObject("App").AddComponent<App>();
-            EngineHost.Frame();
-            return app;
-        }
-
         [Fact]
         public void AppStartsTheArchitectureItsSystemsAndThePreloadedManagers()
         {
-            StartGame();
+            Probe.Woken.Clear();
+            GameHost.Start(go => go.AddComponent<Probe>());
             var architecture = ApplicationContext.Instance.Architecture;
             Assert.IsType<GameArchitecture>(architecture);
             Assert.NotNull(architecture.GetModel<StartUpPageModel>());
@@ -61,8 +43,8 @@ namespace Tests.Game
         [Fact]
         public void AProgressEventSetsTheStartUpProgress()
         {
-            var app = StartGame();
-            app.SendEvent(new ProgressEvent(40, "assets"));
+            GameHost.Start();
+            ApplicationContext.Instance.Architecture.SendEvent(new ProgressEvent(40, "assets"));
             Assert.Equal(40, ApplicationContext.Instance.Architecture.GetModel<StartUpPageModel>().Progress.Value);
         }
     }
