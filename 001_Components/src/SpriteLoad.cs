@@ -41,15 +41,14 @@ public class SpriteLoad
             {
                 // Missing sprites fall back to this picture.
                 string url_ex = "Prefabs/UI/1002_OrderBoxOpen0";
-                // The fallback is looked up under its full path but stored under its bare name, so
-                // this lookup never finds the stored entry and the fallback load repeats each
-                // miss.
+                // The fallback is cached under the full path it is looked up by, so it is loaded
+                // (and the miss warned of) once.
                 sprite = m_SpritesCache.GetData(url_ex);
                 if (null == sprite)
                 {
                     Log.W(name + " is missing");
                     sprite = GetSpriteFromSpriteRenderer(url_ex);
-                    m_SpritesCache["1002_OrderBoxOpen0"] = sprite;
+                    m_SpritesCache[url_ex] = sprite;
                 }
             }
         }

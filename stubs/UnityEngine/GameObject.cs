@@ -83,6 +83,12 @@ namespace UnityEngine
             foreach (var child in go.transform.m_Children) Collect(child.gameObject, includeInactive, found);
         }
 
+        /// <summary>Calls the named method on each MonoBehaviour here (a host sends the collision messages: no physics runs).</summary>
+        public void SendMessage(string methodName, object value)
+        {
+            foreach (var b in m_Components.OfType<MonoBehaviour>().ToList()) EngineHost.SendMessage(b, methodName, value);
+        }
+
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value) return;
