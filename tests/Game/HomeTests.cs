@@ -7,8 +7,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using Components.Framework;
-using Components.Framework.ECS;
-using Components.Singleton;
 using Components.Utils;
 using DanielLochner.Assets.SimpleScrollSnap;
 using UI.Common;
@@ -19,40 +17,14 @@ using Xunit;
 
 namespace Tests.Game
 {
-    /// <summary>This file's own startup until GameHost.cs lands: a fresh player booted as the game starts, and scene helpers.</summary>
-    internal static class HomeHost
+    /// <summary>Scene helpers of the home, sprite, webcam and piece game tests.</summary>
+    internal static class SceneHelpers
     {
-        public static void Start()
-        {
-            EngineHost.Reset();
-            // Not deleted afterwards: GlobalData keeps the folder it first saw, as Unity's never changes.
-            Application.persistentDataPath = Directory.CreateTempSubdirectory("game-tests").FullName;
-            Application.platform = RuntimePlatform.LinuxPlayer;
-            EngineHost.Boot();
-            foreach (var type in new[] { typeof(DSLManager), typeof(ECSManager), typeof(PoolManager), typeof(WorkQueueManager) })
-            {
-                var prefab = new GameObject(type.Name);
-                EngineHost.RegisterAsset("Preload/" + type.Name, prefab);
-                prefab.AddComponent(type);
-            }
-            var app = new GameObject("App");
-            app.SetActive(false);
-            app.AddComponent<App>();
-            app.SetActive(true);
-            EngineHost.Frame();
-        }
-
         public static ArchitectureBase Arch => ApplicationContext.Instance.Architecture;
 
         public static void Run(float seconds)
         {
             for (int i = Mathf.RoundToInt(seconds * 60); i > 0; i--) EngineHost.Frame();
-        }
-
-        public static void RunUntil(Func<bool> done, int maxFrames = 600)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++) EngineHost.Frame();
-            Assert.True(done(), "not done after " + maxFrames + " frames");
         }
 
         public static GameObject Child(GameObject parent, string name)
@@ -65,22 +37,6 @@ namespace Tests.Game
         /// <summary>Sets a private serialized field, as a scene holds it.</summary>
         public static void Set(object target, string field, object value) =>
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-
-        public static string Console(Action action)
-        {
-            var console = System.Console.Out;
-            var writer = new StringWriter();
-            System.Console.SetOut(writer);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                System.Console.SetOut(console);
-            }
-            return writer.ToString();
-        }
 
         /// <summary>A PNG of one colour (RGBA, no filter).</summary>
         public static byte[] Png(int width, int height, Color32 c)
@@ -122,32 +78,30 @@ namespace Tests.Game
     {
         public HomeTests()
         {
-            HomeHost.Start();
+            GameHost.Start();
         }
 
         // ---- HomePage (job 3)
 
         private static (Toggle[] tabs, SimpleScrollSnap snap) BuildHome(params string[] toggleNames)
         {
-            var root = new GameObject("HomePage");
-            root.SetActive(false);
-            var groupGo = HomeHost.Child(root, "Tabs");
-            var group = groupGo.AddComponent<ToggleGroup>();
-            var tabs = toggleNames.Select(n =>
+            Toggle[] tabs = null;
+            SimpleScrollSnap snap = null;
+            GameHost.SceneObject("HomePage", root =>
             {
-                var toggle = HomeHost.Child(groupGo, n).AddComponent<Toggle>();
-                toggle.group = group;
-                return toggle;
-            }).ToArray();
-            var snapGo = HomeHost.Child(root, "ScrollSnap");
-            var snap = snapGo.AddComponent<SimpleScrollSnap>();
-            snap.Content = HomeHost.Child(snapGo, "Content").transform;
-            for (int i = 0; i < 3; i++) HomeHost.Child(snap.Content.gameObject, "Panel" + i).transform.localPosition = new Vector3(800 * i, 0, 0);
-            var page = root.AddComponent<HomePage>();
-            page.m_SimpleScrollSnap = snap;
-            page.m_tabToggleGroup = group;
-            page.m_startButton = HomeHost.Child(root, "Start").AddComponent<ButtonAniAction>();
-            root.SetActive(true);
+                var groupGo = SceneHelpers.Child(root, "Tabs");
+                var group = groupGo.AddComponent<ToggleGroup>();
+                tabs = toggleNames.Select(n => SceneHelpers.Child(groupGo, n).AddComponent<Toggle>()).ToArray();
+                foreach (var tab in tabs) tab.group = group;
+                var snapGo = SceneHelpers.Child(root, "ScrollSnap");
+                snap = snapGo.AddComponent<SimpleScrollSnap>();
+                snap.Content = SceneHelpers.Child(snapGo, "Content").transform;
+                for (int i = 0; i < 3; i++) SceneHelpers.Child(snap.Content.gameObject, "Panel" + i).transform.localPosition = new Vector3(800 * i, 0, 0);
+                var page = root.AddComponent<HomePage>();
+                page.m_SimpleScrollSnap = snap;
+                page.m_tabToggleGroup = group;
+                page.m_startButton = SceneHelpers.Child(root, "Start").AddComponent<ButtonAniAction>();
+            });
             return (tabs, snap);
         }
 
@@ -155,7 +109,7 @@ namespace Tests.Game
         public void HomeTabsAndScrollSnapKeepInStep()
         {
             var (tabs, snap) = BuildHome("Tab1", "Tab2", "Tab3");
-            var model = HomeHost.Arch.GetModel<HomePageModel>();
+            var model = SceneHelpers.Arch.GetModel<HomePageModel>();
 
             tabs[2].isOn = true;
             Assert.Equal(2, snap.CenteredPanel);
@@ -172,6 +126,8 @@ namespace Tests.Game
         [Fact]
         public void ToggleNamesOtherThanTabsMapToPanelOneAndTheLastOfAnIndexWins()
         {
+            // "News" is no tab name: it stands for panel 1, and as the last toggle of index 1 it is the
+            // one a swipe to panel 1 turns on.
             var (tabs, snap) = BuildHome("Tab1", "Tab2", "Tab3", "News");
             tabs[2].isOn = true;
             tabs[3].isOn = true;
@@ -189,7 +145,7 @@ namespace Tests.Game
             var (tabs, snap) = BuildHome("Tab1", "Tab2", "Tab3");
             int selected = 0, tabEvents = 0;
             snap.OnPanelSelected.AddListener(_ => selected++);
-            HomeHost.Arch.RegisterEvent<HomeTabEvent>(_ => tabEvents++);
+            SceneHelpers.Arch.RegisterEvent<HomeTabEvent>(_ => tabEvents++);
 
             // The toggle's event moves the snap once; the snap's echo changes nothing.
             tabs[2].isOn = true;
@@ -211,32 +167,33 @@ namespace Tests.Game
                 model.outputs.AddRange(outputs);
                 return model;
             }
-            var go = new GameObject("FaceRecognizeVideoEntity");
-            go.SetActive(false);
-            var entity = go.AddComponent<FaceRecognizeVideoEntity>();
-            entity.m_SFaceResourceResource = ScriptableObject.CreateInstance<FaceResource>();
-            entity.m_SFaceResourceResource.preProcessCS = new ComputeShader();
-            entity.m_SFaceResourceResource.model = Model(112, ("norm_layer", new TensorShape(1, 1, 1, 128)));
-            entity.m_FaceDetectResource = ScriptableObject.CreateInstance<FaceDetectResource>();
-            entity.m_FaceDetectResource.preprocess = new ComputeShader();
-            entity.m_FaceDetectResource.model = Model(128, ("classificators", new TensorShape(1, 896, 1, 1)), ("regressors", new TensorShape(1, 896, 16, 1)));
-            entity.preprocessShader = new Shader();
-            go.SetActive(true);
+            GameHost.SceneObject("FaceRecognizeVideoEntity", go =>
+            {
+                var entity = go.AddComponent<FaceRecognizeVideoEntity>();
+                entity.m_SFaceResourceResource = ScriptableObject.CreateInstance<FaceResource>();
+                entity.m_SFaceResourceResource.preProcessCS = new ComputeShader();
+                entity.m_SFaceResourceResource.model = Model(112, ("norm_layer", new TensorShape(1, 1, 1, 128)));
+                entity.m_FaceDetectResource = ScriptableObject.CreateInstance<FaceDetectResource>();
+                entity.m_FaceDetectResource.preprocess = new ComputeShader();
+                entity.m_FaceDetectResource.model = Model(128, ("classificators", new TensorShape(1, 896, 1, 1)), ("regressors", new TensorShape(1, 896, 16, 1)));
+                entity.preprocessShader = new Shader();
+            });
         }
 
         private static UserItem BuildUserItem(Sprite defaultSprite)
         {
-            var root = new GameObject("UserItem");
-            root.SetActive(false);
-            var item = root.AddComponent<UserItem>();
-            var container = HomeHost.Child(root, "Container");
-            item.m_ContainerButton = container.AddComponent<Button>();
-            container.AddComponent<Image>();
-            item.m_ChangeUserButton = HomeHost.Child(root, "ChangeUser").AddComponent<Button>();
-            item.m_Icon = HomeHost.Child(root, "Icon").AddComponent<Image>();
-            item.m_default = defaultSprite;
-            item.m_Icon.sprite = defaultSprite;
-            root.SetActive(true);
+            UserItem item = null;
+            GameHost.SceneObject("UserItem", root =>
+            {
+                item = root.AddComponent<UserItem>();
+                var container = SceneHelpers.Child(root, "Container");
+                item.m_ContainerButton = container.AddComponent<Button>();
+                container.AddComponent<Image>();
+                item.m_ChangeUserButton = SceneHelpers.Child(root, "ChangeUser").AddComponent<Button>();
+                item.m_Icon = SceneHelpers.Child(root, "Icon").AddComponent<Image>();
+                item.m_default = defaultSprite;
+                item.m_Icon.sprite = defaultSprite;
+            });
             item.SetData(new FaceItem { m_id = "face1" });
             return item;
         }
@@ -245,7 +202,7 @@ namespace Tests.Game
         {
             var dir = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "faces")).FullName;
             var path = Path.Combine(dir, name);
-            File.WriteAllBytes(path, HomeHost.Png(width, 3, new Color32(200, 10, 10, 255)));
+            File.WriteAllBytes(path, SceneHelpers.Png(width, 3, new Color32(200, 10, 10, 255)));
             return path;
         }
 
@@ -264,7 +221,7 @@ namespace Tests.Game
             EngineHost.Frame();
             GlobalData.Instance.m_faceEmbeding["face1"] = new EmbedingData { m_embeding = new[] { 1f } };
             var sent = new List<ActionType>();
-            HomeHost.Arch.RegisterEvent<FaceItem>(e => sent.Add(e.m_ActionType));
+            SceneHelpers.Arch.RegisterEvent<FaceItem>(e => sent.Add(e.m_ActionType));
             var photo = Photo("a.png", 4);
 
             Pick(item, photo);
@@ -295,7 +252,7 @@ namespace Tests.Game
             Photo("b.png", 6);
             Pick(item, photo);
             int events = 0;
-            HomeHost.Arch.RegisterEvent<FaceItem>(_ => events++);
+            SceneHelpers.Arch.RegisterEvent<FaceItem>(_ => events++);
 
             Pick(item, "");
             Assert.Same(defaultSprite, item.m_Icon.sprite);
@@ -385,9 +342,7 @@ namespace Tests.Game
                 EngineHost.RegisterAsset(path, sprite);
                 return sprite;
             }
-            var prefab = new GameObject(Path.GetFileName(path));
-            EngineHost.RegisterAsset(path, prefab);
-            prefab.AddComponent<SpriteRenderer>().sprite = sprite;
+            GameHost.Prefab(path, prefab => prefab.AddComponent<SpriteRenderer>().sprite = sprite);
             return sprite;
         }
 
@@ -424,7 +379,7 @@ namespace Tests.Game
         {
             ClearSpriteCaches();
             var fallback = SpriteAsset("Prefabs/UI/1002_OrderBoxOpen0", 4, 4, default);
-            var log = HomeHost.Console(() =>
+            var log = Tests.Native.AndroidHost.Console(() =>
             {
                 Assert.Same(fallback, SpriteLoad.GetSprite("nothing"));
                 SpriteAsset("Prefabs/UI/1002_OrderBoxOpen0", 4, 4, default);
@@ -453,20 +408,21 @@ namespace Tests.Game
 
         private static WebcamInput BuildWebcam(int width, int height, Action<WebcamInput> serialized = null)
         {
-            var go = new GameObject("Webcam");
-            go.SetActive(false);
-            var cam = go.AddComponent<WebcamInput>();
-            cam._resolution = new Vector2Int(width, height);
-            cam.m_view = HomeHost.Child(go, "View").AddComponent<RawImage>();
-            serialized?.Invoke(cam);
-            go.SetActive(true);
+            WebcamInput cam = null;
+            GameHost.SceneObject("Webcam", go =>
+            {
+                cam = go.AddComponent<WebcamInput>();
+                cam._resolution = new Vector2Int(width, height);
+                cam.m_view = SceneHelpers.Child(go, "View").AddComponent<RawImage>();
+                serialized?.Invoke(cam);
+            });
             return cam;
         }
 
         private static List<UpdateTextureEvent> Frames()
         {
             var frames = new List<UpdateTextureEvent>();
-            HomeHost.Arch.RegisterEvent<UpdateTextureEvent>(frames.Add);
+            SceneHelpers.Arch.RegisterEvent<UpdateTextureEvent>(frames.Add);
             return frames;
         }
 
@@ -489,7 +445,7 @@ namespace Tests.Game
         [Fact]
         public void PixelModeFillsPinnedPixelsFromTheSecondFrame()
         {
-            var cam = BuildWebcam(8, 4, c => HomeHost.Set(c, "_IsPixel", true));
+            var cam = BuildWebcam(8, 4, c => SceneHelpers.Set(c, "_IsPixel", true));
             var frames = Frames();
             EngineHost.Frame();
             Assert.All(cam.Pixels, p => Assert.Equal(0, p.a));
@@ -507,9 +463,9 @@ namespace Tests.Game
         public void ADummyImageStandsInForTheCamera()
         {
             var dummy = new Texture2D(4, 4);
-            var cam = BuildWebcam(8, 4, c => HomeHost.Set(c, "_dummyImage", dummy));
+            var cam = BuildWebcam(8, 4, c => SceneHelpers.Set(c, "_dummyImage", dummy));
             var frames = Frames();
-            HomeHost.Run(0.1f);
+            SceneHelpers.Run(0.1f);
             Assert.Same(dummy, cam.Texture);
             Assert.Null(cam._WebCamTexture);
             Assert.Empty(frames);

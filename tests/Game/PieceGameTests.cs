@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Components.Framework.ECS;
 using Components.Singleton;
@@ -14,62 +13,51 @@ namespace Tests.Game
     {
         public PieceGameTests()
         {
-            HomeHost.Start();
-            var piece = Prefab("Prefabs/PieceEntity");
-            var entity = piece.AddComponent<PieceEntity>();
-            entity.m_boxs = new[] { Part(piece, "Box0"), Part(piece, "Box1") };
-            entity.m_colors = new[] { new Color(1, 0, 0, 1), new Color(0, 0, 1, 1) };
-            entity.m_tipsObjs = new[] { Part(piece, "Tip0") };
-            entity.m_lightBeam = HomeHost.Child(piece, "Beam").AddComponent<MeshRenderer>();
-            entity.m_lightBeam.sharedMaterial = new Material(new Shader());
-
-            var blast = Prefab("Prefabs/BlastParticle");
-            blast.AddComponent<ParticleEntity>();
-            var animated = HomeHost.Child(blast, "Animated");
-            animated.AddComponent<Animator>();
-            animated.AddComponent<AnimatorAction>();
-        }
-
-        private static GameObject Prefab(string path)
-        {
-            var prefab = new GameObject(Path.GetFileName(path));
-            EngineHost.RegisterAsset(path, prefab);
-            return prefab;
+            GameHost.Start();
+            GameHost.Prefab("Prefabs/PieceEntity", piece =>
+            {
+                var entity = piece.AddComponent<PieceEntity>();
+                entity.m_boxs = new[] { Part(piece, "Box0"), Part(piece, "Box1") };
+                entity.m_colors = new[] { new Color(1, 0, 0, 1), new Color(0, 0, 1, 1) };
+                entity.m_tipsObjs = new[] { Part(piece, "Tip0") };
+                entity.m_lightBeam = SceneHelpers.Child(piece, "Beam").AddComponent<MeshRenderer>();
+                entity.m_lightBeam.sharedMaterial = new Material(new Shader());
+            });
+            GameHost.Prefab("Prefabs/BlastParticle", blast =>
+            {
+                blast.AddComponent<ParticleEntity>();
+                var animated = SceneHelpers.Child(blast, "Animated");
+                animated.AddComponent<Animator>();
+                animated.AddComponent<AnimatorAction>();
+            });
         }
 
         private static GameObject Part(GameObject parent, string name)
         {
-            var part = HomeHost.Child(parent, name);
+            var part = SceneHelpers.Child(parent, name);
             part.SetActive(false);
             return part;
         }
 
         private static Transform Pool => PoolManager.Instance.transform;
 
-        private static GameObject Spawner()
-        {
-            var spawner = new GameObject("Spawner");
-            spawner.SetActive(false);
-            spawner.AddComponent<SpawnPiece>();
-            spawner.SetActive(true);
-            return spawner;
-        }
+        private static GameObject Spawner() => GameHost.SceneObject("Spawner", go => go.AddComponent<SpawnPiece>());
 
         [Fact]
         public void SpawnedPiecesRunOutAndComeBackFromThePool()
         {
             var spawner = Spawner();
             PieceEntity first = null;
-            HomeHost.RunUntil(() => (first = spawner.GetComponentInChildren<PieceEntity>()) != null);
+            Assert.True(GameHost.RunUntil(() => (first = spawner.GetComponentInChildren<PieceEntity>()) != null));
             Assert.Single(first.m_boxs, b => b.activeSelf);
             Assert.True(first.m_tipsObjs[0].activeSelf);
 
-            HomeHost.RunUntil(() => first.transform.parent == Pool);
+            Assert.True(GameHost.RunUntil(() => first.transform.parent == Pool));
             Assert.False(first.gameObject.activeSelf);
             Assert.Equal(100f, first.transform.localPosition.z, 3);
             Assert.All(first.m_boxs, b => Assert.False(b.activeSelf));
 
-            HomeHost.RunUntil(() => first.gameObject.activeSelf);
+            Assert.True(GameHost.RunUntil(() => first.gameObject.activeSelf));
             Assert.Same(spawner.transform, first.transform.parent);
         }
 
@@ -99,7 +87,7 @@ namespace Tests.Game
         {
             var lane = new GameObject("Lane");
             var piece = PieceEntity.Spawn(lane.transform, new Vector3(2, 0, 0), 0);
-            HomeHost.Run(0.8f);
+            SceneHelpers.Run(0.8f);
             var hitAt = piece.transform.position;
             Assert.InRange(hitAt.z, 1f, 29f);
 
@@ -112,7 +100,7 @@ namespace Tests.Game
             // Its run stopped with the hit: past the run's end (3 s after the spawn) it has neither moved
             // on nor been despawned again, and the pool holds it once.
             var parkedAt = piece.transform.localPosition;
-            HomeHost.Run(2.7f);
+            SceneHelpers.Run(2.7f);
             Assert.Equal(parkedAt, piece.transform.localPosition);
             Assert.Same(piece, PieceEntity.Spawn(lane.transform, Vector3.zero, 0));
             Assert.NotSame(piece, PieceEntity.Spawn(lane.transform, Vector3.zero, 0));
@@ -125,9 +113,9 @@ namespace Tests.Game
             Assert.Equal(new Vector3(1, 2, 3), blast.transform.position);
             Assert.Equal("In", blast.GetComponentInChildren<Animator>().currentState);
 
-            HomeHost.Run(blast.m_duration - 0.1f);
+            SceneHelpers.Run(blast.m_duration - 0.1f);
             Assert.True(blast.gameObject.activeSelf);
-            HomeHost.Run(0.2f);
+            SceneHelpers.Run(0.2f);
             Assert.False(blast.gameObject.activeSelf);
             Assert.Same(Pool, blast.transform.parent);
             Assert.Same(blast, ParticleEntity.PlayParticle("BlastParticle", Vector3.zero));
