@@ -1,4 +1,3 @@
-using System.IO;
 using Components.Framework;
 using Components.Framework.ECS;
 using Components.Logger;
@@ -32,12 +31,7 @@ namespace Tests.Game
             Assert.Equal(new[] { "DSLManager(Clone)", "ECSManager(Clone)", "PoolManager(Clone)", "WorkQueueManager(Clone)" }, Probe.Woken);
             Assert.Equal("PoolManager(Clone)", PoolManager.Instance.name);
 
-            var console = System.Console.Out;
-            var written = new StringWriter();
-            System.Console.SetOut(written);
-            Log.I("ready {0}", 1);
-            System.Console.SetOut(console);
-            Assert.Equal("starry-unity: ready 1", written.ToString().Trim());
+            Assert.Equal("starry-unity: ready 1", Native.AndroidHost.Console(() => Log.I("ready {0}", 1)).Trim());
         }
 
         [Fact]
