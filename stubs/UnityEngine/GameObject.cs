@@ -41,7 +41,6 @@ namespace UnityEngine
         internal void Attach(Component component)
         {
             component.m_GameObject = this;
-            component.name = name;
             m_Components.Add(component);
         }
 
@@ -54,7 +53,6 @@ namespace UnityEngine
             {
                 transform.ReplaceWith(replacement);
                 replacement.m_GameObject = this;
-                replacement.name = name;
                 m_Components[0] = replacement;
                 return replacement;
             }
@@ -81,6 +79,12 @@ namespace UnityEngine
             if (!includeInactive && !go.activeInHierarchy) return;
             found.AddRange(go.m_Components.OfType<T>());
             foreach (var child in go.transform.m_Children) Collect(child.gameObject, includeInactive, found);
+        }
+
+        /// <summary>Calls the named method on each MonoBehaviour here (a host sends the collision messages: no physics runs).</summary>
+        public void SendMessage(string methodName, object value)
+        {
+            foreach (var b in m_Components.OfType<MonoBehaviour>().ToList()) EngineHost.SendMessage(b, methodName, value);
         }
 
         public void SetActive(bool value)
