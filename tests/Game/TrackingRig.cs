@@ -1,13 +1,11 @@
-// What the tracking tests run on: the game started as the host starts it, scene objects set up before they
-// wake, blank resources and placeholder models, an avatar's face meshes and humanoid bones.
+// What the tracking tests run on, beside GameHost: scene objects set up before they wake, blank resources,
+// placeholder models, an avatar's face meshes and humanoid bones.
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Components.Framework;
 using Components.Framework.ECS;
 using Components.Serializable;
-using Components.Singleton;
 using Unity.Barracuda;
 using UnityEngine;
 using B = UnityEngine.HumanBodyBones;
@@ -33,34 +31,23 @@ namespace Tests.Game
         public static readonly string[] MeshNames =
             { "eyebrows_mesh", "eyelashesLower_mesh", "eyeLashesUpper_mesh", "eyeshadow_mesh", "head_mesh", "wetLayer_mesh" };
 
-        /// <summary>Boot, the Preload prefabs and the scene object with App, then one frame.</summary>
+        /// <summary>The game started through GameHost; its architecture carries the events.</summary>
         public static ArchitectureBase StartGame()
         {
-            EngineHost.Reset();
-            Application.persistentDataPath = Directory.CreateTempSubdirectory("tracking").FullName;
-            EngineHost.Boot();
-            foreach (var type in new[] { typeof(DSLManager), typeof(ECSManager), typeof(PoolManager), typeof(WorkQueueManager) })
-            {
-                var prefab = new GameObject(type.Name);
-                prefab.SetActive(false);
-                prefab.AddComponent(type);
-                EngineHost.RegisterAsset("Preload/" + type.Name, prefab);
-                prefab.SetActive(true);
-            }
-            Scene<App>("App");
-            EngineHost.Frame();
+            GameHost.Start();
             return ApplicationContext.Instance.Architecture;
         }
 
-        /// <summary>A scene object: built inactive, its fields set, then woken.</summary>
+        /// <summary>A scene object with T, its fields set before it wakes.</summary>
         public static T Scene<T>(string name, Action<T> setup = null, Transform parent = null) where T : Component
         {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            go.transform.SetParent(parent);
-            var component = go.AddComponent<T>();
-            setup?.Invoke(component);
-            go.SetActive(true);
+            T component = null;
+            GameHost.SceneObject(name, go =>
+            {
+                go.transform.SetParent(parent);
+                component = go.AddComponent<T>();
+                setup?.Invoke(component);
+            });
             return component;
         }
 
@@ -140,7 +127,7 @@ namespace Tests.Game
             return skin.GetBlendShapeWeight(names.IndexOf("blendShape1." + shape));
         }
 
-        /// <summary>A humanoid in T-pose facing +z, its bones assigned to an Animator as an avatar maps them.</summary>
+        /// <summary>A humanoid's upper body and hips in T-pose facing +z, its bones assigned to an Animator as an avatar maps them.</summary>
         public static Animator Humanoid(out Transform nose, out Transform leftEar, out Transform rightEar)
         {
             var anim = Scene<Animator>("Avatar");
@@ -160,8 +147,7 @@ namespace Tests.Game
             rightEar = Bone(null, head, 0.08f, 1.65f, 0);
             foreach (var (s, l) in new[] { (-1f, 0), (1f, 1) })
             {
-                var foot = Bone(B.LeftFoot + l, Bone(B.LeftLowerLeg + l, Bone(B.LeftUpperLeg + l, hips, 0.1f * s, 0.9f, 0), 0.1f * s, 0.5f, 0), 0.1f * s, 0.1f, 0);
-                Bone(B.LeftToes + l, foot, 0.1f * s, 0, 0.1f);
+                Bone(B.LeftUpperLeg + l, hips, 0.1f * s, 0.9f, 0);
                 var hand = Bone(B.LeftHand + l, Bone(B.LeftLowerArm + l, Bone(B.LeftUpperArm + l, spine, 0.2f * s, 1.45f, 0), 0.5f * s, 1.45f, 0), 0.8f * s, 1.45f, 0);
                 Bone(l == 0 ? B.LeftMiddleProximal : B.RightMiddleProximal, hand, 0.9f * s, 1.45f, 0);
                 Bone(l == 0 ? B.LeftThumbIntermediate : B.RightThumbIntermediate, hand, 0.85f * s, 1.45f, 0.05f);
@@ -169,7 +155,7 @@ namespace Tests.Game
             return anim;
         }
 
-        /// <summary>World landmarks (and derived joints) of a person standing as the humanoid, every score w.</summary>
+        /// <summary>World landmarks (and derived joints) of a person standing as the humanoid, every score w; no legs.</summary>
         public static Vector4[] Body(float w)
         {
             var v = new Vector4[(int)P.Count];
@@ -177,7 +163,6 @@ namespace Tests.Game
                      {
                          (P.Nose, 0f, 1.65f, 0.1f), (P.LeftEar, -0.08f, 1.65f, 0f), (P.LeftShoulder, -0.2f, 1.45f, 0f),
                          (P.LeftElbow, -0.5f, 1.45f, 0f), (P.LeftWrist, -0.8f, 1.45f, 0f), (P.LeftHip, -0.1f, 0.9f, 0f),
-                         (P.LeftKnee, -0.1f, 0.5f, 0f), (P.LeftAnkle, -0.1f, 0.1f, 0f),
                      })
             {
                 v[(int)i] = new Vector4(x, y, z, w);

@@ -17,8 +17,7 @@ namespace Tests.Game
         private static void Near(Vector4 expected, Vector4 actual, float tolerance = 1e-3f)
         {
             var d = expected - actual;
-            Assert.True(Mathf.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z + d.w * d.w) <= tolerance,
-                $"expected ({expected.x}, {expected.y}, {expected.z}, {expected.w}), got ({actual.x}, {actual.y}, {actual.z}, {actual.w})");
+            Assert.True(Mathf.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z + d.w * d.w) <= tolerance, $"off by {d.x}, {d.y}, {d.z}, {d.w}");
         }
 
         /// <summary>Eye corners (a, b) and mouth centre (c) of a face turned by euler: eyes 1 apart, mouth 1 below.</summary>
