@@ -68,7 +68,7 @@ public class PoseControl : Components.Framework.ECS.Entity
         m_jointPoints[PositionIndex.LeftEar.Int()].Transform = m_LeftEar;
         m_jointPoints[PositionIndex.LeftEye.Int()].Transform = m_anim.GetBoneTransform(HumanBodyBones.LeftEye);
         m_jointPoints[PositionIndex.RightEar.Int()].Transform = m_RightEar;
-        m_jointPoints[PositionIndex.LeftEye.Int()].Transform = m_anim.GetBoneTransform(HumanBodyBones.RightEye);
+        m_jointPoints[PositionIndex.RightEye.Int()].Transform = m_anim.GetBoneTransform(HumanBodyBones.RightEye);
         m_jointPoints[PositionIndex.Nose.Int()].Transform = m_Nose;
         m_jointPoints[PositionIndex.RightHip.Int()].Transform = m_anim.GetBoneTransform(HumanBodyBones.RightUpperLeg);
         m_jointPoints[PositionIndex.RightKnee.Int()].Transform = m_anim.GetBoneTransform(HumanBodyBones.RightLowerLeg);

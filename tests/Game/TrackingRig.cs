@@ -145,6 +145,8 @@ namespace Tests.Game
             nose = Bone(null, head, 0, 1.65f, 0.1f);
             leftEar = Bone(null, head, -0.08f, 1.65f, 0);
             rightEar = Bone(null, head, 0.08f, 1.65f, 0);
+            Bone(B.LeftEye, head, -0.03f, 1.7f, 0.08f);
+            Bone(B.RightEye, head, 0.03f, 1.7f, 0.08f);
             foreach (var (s, l) in new[] { (-1f, 0), (1f, 1) })
             {
                 Bone(B.LeftUpperLeg + l, hips, 0.1f * s, 0.9f, 0);

@@ -165,8 +165,9 @@ namespace Tests.Game
         {
             var arch = StartGame();
             var anim = Humanoid(out var nose, out var leftEar, out var rightEar);
-            Scene<PoseControl>("PoseControl", p => (p.m_ModelObject, p.m_Nose, p.m_LeftEar, p.m_RightEar) = (anim.gameObject, nose, leftEar, rightEar));
+            var control = Scene<PoseControl>("PoseControl", p => (p.m_ModelObject, p.m_Nose, p.m_LeftEar, p.m_RightEar) = (anim.gameObject, nose, leftEar, rightEar));
             Frames(1);
+            Assert.Equal(anim.GetBoneTransform(B.RightEye), control.JointPoints[(int)P.RightEye].Transform);
             Vector3 Arm(B from, B to) => (anim.GetBoneTransform(to).position - anim.GetBoneTransform(from).position).normalized;
             var head = anim.GetBoneTransform(B.Head);
             var headRest = head.rotation;
