@@ -62,6 +62,7 @@ namespace UnityEngine
         internal readonly IEnumerator m_Routine;
         internal bool m_Done;
         internal float m_WaitUntil;
+        internal int m_StartFrame;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {

@@ -20,6 +20,7 @@ namespace UnityEngine
         private static readonly List<Object> s_PendingDestroy = new List<Object>();
         internal static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> s_Messages = new Dictionary<(Type, string), MethodInfo>();
+        private static int s_Frame;
 
         private class Invocation
         {
@@ -91,6 +92,7 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             Time.unscaledDeltaTime = deltaTime;
             Time.time += deltaTime;
+            s_Frame++;
             foreach (var b in s_Behaviours.ToList())
             {
                 if (Runs(b) && s_Started.Add(b) && SendMessage(b, "Start") is IEnumerator routine) StartCoroutine(b, routine);
@@ -101,7 +103,7 @@ namespace UnityEngine
             }
             foreach (var c in s_Coroutines.ToList())
             {
-                if (!c.m_Done && Time.time >= c.m_WaitUntil) Step(c);
+                if (!c.m_Done && c.m_StartFrame < s_Frame && Time.time >= c.m_WaitUntil) Step(c);
             }
             s_Coroutines.RemoveAll(c => c.m_Done);
             foreach (var i in s_Invokes.ToList())
@@ -124,7 +126,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var coroutine = new Coroutine(owner, routine);
+            var coroutine = new Coroutine(owner, routine) { m_StartFrame = s_Frame };
             Step(coroutine);
             if (!coroutine.m_Done) s_Coroutines.Add(coroutine);
             return coroutine;

@@ -39,7 +39,11 @@ namespace UnityEngine
 
         public static void SetFloat(string key, float value) => Values[key] = value;
 
-        public static void Save() => File.WriteAllText(s_File ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonConvert.SerializeObject(Values));
+        public static void Save()
+        {
+            var values = Values;
+            File.WriteAllText(s_File, JsonConvert.SerializeObject(values));
+        }
     }
 
     public static class JsonUtility

@@ -146,7 +146,7 @@ namespace Tests.Game
 
             var landmark = PoseLandmark();
             Scene<OnePoseDetectEntity>("OnePose", p => (p.m_PoseDetectionResource, p.m_PoseLandmarkResource, p.m_image, p.m_view) = (PoseDetect(), landmark, image, view));
-            Frames(1);
+            Frames(2);
             // OnePoseDetectEntity sends its first region whatever the detector found: zeros here.
             Assert.All(Assert.Single(sent), p => Assert.Equal(new Vector4(), p));
 
