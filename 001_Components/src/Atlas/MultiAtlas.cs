@@ -45,13 +45,6 @@ namespace Components.Atlas
             }
             foreach (DynamicAtlas page in pages)
             {
-                if (page.Get(sprite.name) != null)
-                {
-                    return page;
-                }
-            }
-            foreach (DynamicAtlas page in pages)
-            {
                 if (page.TryInsert(sprite))
                 {
                     return page;

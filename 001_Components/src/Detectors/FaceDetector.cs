@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Components;
 using Unity.Barracuda;
 using UnityEngine;
 
@@ -29,7 +30,7 @@ public class FaceDetector : IDisposable
     readonly Vector2[] m_anchors = new Vector2[ANCHOR_COUNT];
     readonly float[] m_scores = new float[ANCHOR_COUNT];
     readonly float[] m_boxes = new float[ANCHOR_COUNT * BOX_LEN];
-    readonly List<Detection> m_candidates = new List<Detection>();
+    readonly List<(float, Detection)> m_candidates = new List<(float, Detection)>();
     /// <summary>
     /// The faces of the last ProcessImage, best first.
     /// </summary>
@@ -63,8 +64,7 @@ public class FaceDetector : IDisposable
         {
             return;
         }
-        // The shorter side is padded to a square, as in PoseLandmarker.
-        var spadScale = new Vector2(Mathf.Max((float)inputTexture.height / inputTexture.width, 1.0f), Mathf.Max(1.0f, (float)inputTexture.width / inputTexture.height));
+        var spadScale = MathUtil.PadScale(inputTexture);
         {
             var cs = m_resource.preprocess;
             cs.SetInt("_ImageSize", IMAGE_SIZE);
@@ -76,8 +76,8 @@ public class FaceDetector : IDisposable
         using (var input = new Tensor(1, IMAGE_SIZE, IMAGE_SIZE, 3, networkInputBuffer))
             woker.Execute(input);
 
-        TensorToBuffer("classificators", ANCHOR_COUNT).GetData(m_scores);
-        TensorToBuffer("regressors", ANCHOR_COUNT * BOX_LEN).GetData(m_boxes);
+        woker.GetOutputComputeBuff("classificators").GetData(m_scores);
+        woker.GetOutputComputeBuff("regressors").GetData(m_boxes);
 
         m_candidates.Clear();
         for (int i = 0; i < ANCHOR_COUNT; i++)
@@ -87,34 +87,18 @@ public class FaceDetector : IDisposable
                 continue;
             int o = i * BOX_LEN;
             var box = new Vector2(m_boxes[o + 2], m_boxes[o + 3]) / IMAGE_SIZE;
-            m_candidates.Add(new Detection
+            m_candidates.Add((score, new Detection
             {
                 score = score,
-                center = ToSource(Point(i, o), spadScale),
+                center = MathUtil.ToSource(Point(i, o), spadScale),
                 extent = Vector2.Scale(box, spadScale),
-                rightEye = ToSource(Point(i, o + 4), spadScale),
-                leftEye = ToSource(Point(i, o + 6), spadScale),
-            });
+                rightEye = MathUtil.ToSource(Point(i, o + 4), spadScale),
+                leftEye = MathUtil.ToSource(Point(i, o + 6), spadScale),
+            }));
         }
 
-        // Best first; a face overlapping a better one by more than IOU_THRESHOLD is the same face.
-        m_candidates.Sort((a, b) => b.score.CompareTo(a.score));
-        foreach (var candidate in m_candidates)
-        {
-            var p0 = candidate.center - candidate.extent * 0.5f;
-            var p1 = candidate.center + candidate.extent * 0.5f;
-            bool overlaps = false;
-            foreach (var kept in m_detections)
-            {
-                if (MathUtil.IoU(p0, p1, kept.center - kept.extent * 0.5f, kept.center + kept.extent * 0.5f) > IOU_THRESHOLD)
-                {
-                    overlaps = true;
-                    break;
-                }
-            }
-            if (!overlaps)
-                m_detections.Add(candidate);
-        }
+        // A face overlapping a better one by more than IOU_THRESHOLD is the same face.
+        MathUtil.Suppress(m_candidates, (a, b) => MathUtil.IoU(a.center - a.extent * 0.5f, a.center + a.extent * 0.5f, b.center - b.extent * 0.5f, b.center + b.extent * 0.5f) > IOU_THRESHOLD, m_detections);
     }
 
     /// <summary>
@@ -141,21 +125,5 @@ public class FaceDetector : IDisposable
     private Vector2 Point(int i, int o)
     {
         return m_anchors[i] + new Vector2(m_boxes[o], m_boxes[o + 1]) / IMAGE_SIZE;
-    }
-
-    /// <summary>
-    /// From the padded input (y down) to 0..1 of the source texture (y up).
-    /// </summary>
-    private static Vector2 ToSource(Vector2 p, Vector2 spadScale)
-    {
-        return new Vector2((p.x - 0.5f) * spadScale.x + 0.5f, 0.5f - (p.y - 0.5f) * spadScale.y);
-    }
-
-    private ComputeBuffer TensorToBuffer(string name, int length)
-    {
-        var tensor = woker.PeekOutput(name).Reshape(new TensorShape(length));
-        var buffer = ((ComputeTensorData)(tensor.data)).buffer;
-        tensor.Dispose();
-        return buffer;
     }
 }

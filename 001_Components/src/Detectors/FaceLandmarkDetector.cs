@@ -1,4 +1,5 @@
 using System;
+using Components;
 using Unity.Barracuda;
 using UnityEngine;
 
@@ -47,14 +48,12 @@ namespace MediaPipe.FaceLandmark
                 _worker.Execute(input);
             {
                 // Network output: x, y, z per vertex in crop pixels (y down).
-                var tensor = _worker.PeekOutput("conv2d_21").Reshape(new TensorShape(VERTEX_COUNT * 3));
                 var cs = _resource.postprocess;
                 cs.SetInt("_ImageSize", IMAGE_SIZE);
                 cs.SetInt("_VertexCount", VERTEX_COUNT);
-                cs.SetBuffer(0, "_Landmarks", ((ComputeTensorData)(tensor.data)).buffer);
+                cs.SetBuffer(0, "_Landmarks", _worker.GetOutputComputeBuff("conv2d_21"));
                 cs.SetBuffer(0, "_Output", _postBuffer);
                 cs.Dispatch(0, Mathf.CeilToInt(VERTEX_COUNT / 64.0f), 1, 1);
-                tensor.Dispose();
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using Components;
 using Unity.Barracuda;
 using UnityEngine;
 
@@ -14,10 +15,6 @@ public class PoseDetector : IDisposable
     /// Anchors of the 224 x 224 detector: 28x28x2 + 14x14x2 + 7x7x6.
     /// </summary>
     const int ANCHOR_COUNT = 2254;
-    /// <summary>
-    /// Per anchor: box (cx, cy, w, h) and four key points.
-    /// </summary>
-    const int BOX_LEN = 12;
     /// <summary>
     /// One region: float4 (center x, center y, size, angle) and the float4x4 crop matrix.
     /// </summary>
@@ -63,8 +60,7 @@ public class PoseDetector : IDisposable
 
     public void ProcessImage(Texture inputTexture, float scoreThreshold, float iouThreshold)
     {
-        // Same padding as PoseLandmarker: the shorter side is padded to a square.
-        var spadScale = new Vector2(Mathf.Max((float)inputTexture.height / inputTexture.width, 1.0f), Mathf.Max(1.0f, (float)inputTexture.width / inputTexture.height));
+        var spadScale = MathUtil.PadScale(inputTexture);
         //preprocess
         {
             var cs = m_resource.preProcessCS;
@@ -89,8 +85,8 @@ public class PoseDetector : IDisposable
             cs.SetInt("_imageSize", IMAGE_SIZE);
             cs.SetInt("_anchorCount", ANCHOR_COUNT);
             cs.SetFloat("_threshold", scoreThreshold);
-            cs.SetBuffer(0, "_scores", TensorToBuffer("Identity_1", ANCHOR_COUNT));
-            cs.SetBuffer(0, "_boxes", TensorToBuffer("Identity", ANCHOR_COUNT * BOX_LEN));
+            cs.SetBuffer(0, "_scores", woker.GetOutputComputeBuff("Identity_1"));
+            cs.SetBuffer(0, "_boxes", woker.GetOutputComputeBuff("Identity"));
             cs.SetBuffer(0, "_candidates", candidateBuffer);
             cs.SetBuffer(0, "_candidateCount", candidateCountBuffer);
             cs.Dispatch(0, Mathf.CeilToInt(ANCHOR_COUNT / 64.0f), 1, 1);
@@ -129,13 +125,5 @@ public class PoseDetector : IDisposable
         networkInputBuffer = candidateBuffer = candidateCountBuffer = outputBuffer = countBuffer = poseRegionBuffer = null;
         woker?.Dispose();
         woker = null;
-    }
-
-    private ComputeBuffer TensorToBuffer(string name, int length)
-    {
-        var tensor = woker.PeekOutput(name).Reshape(new TensorShape(length));
-        var buffer = ((ComputeTensorData)(tensor.data)).buffer;
-        tensor.Dispose();
-        return buffer;
     }
 }

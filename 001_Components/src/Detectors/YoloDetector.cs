@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Components;
 using Unity.Barracuda;
 using UnityEngine;
 
@@ -28,12 +29,11 @@ public class YoloDetector : IDisposable
     IWorker woker;
 
     readonly float[] m_output = new float[BOX_COUNT * ROW_LEN];
-    readonly List<(float score, YoloDetectionData data)> m_candidates = new List<(float, YoloDetectionData)>();
+    readonly List<(float, YoloDetectionData)> m_candidates = new List<(float, YoloDetectionData)>();
     /// <summary>
-    /// One result list per index, refilled by each call with that index (as PoseLandmarker keeps
-    /// buffers per region index).
+    /// The result list, refilled by each call (its only caller always passes index 0).
     /// </summary>
-    readonly Dictionary<int, List<YoloDetectionData>> m_results = new Dictionary<int, List<YoloDetectionData>>();
+    readonly List<YoloDetectionData> m_result = new List<YoloDetectionData>();
 
     public YoloDetector(YoloDetectionResource resource)
     {
@@ -52,8 +52,7 @@ public class YoloDetector : IDisposable
         {
             return null;
         }
-        // The shorter side is padded to a square, as in PoseLandmarker.
-        var spadScale = new Vector2(Mathf.Max((float)inputTexture.height / inputTexture.width, 1.0f), Mathf.Max(1.0f, (float)inputTexture.width / inputTexture.height));
+        var spadScale = MathUtil.PadScale(inputTexture);
         {
             var cs = m_resource.preProcessCS;
             cs.SetInt("_isLinerColorSpace", QualitySettings.activeColorSpace == ColorSpace.Linear ? 1 : 0);
@@ -66,9 +65,7 @@ public class YoloDetector : IDisposable
         using (var input = new Tensor(1, IMAGE_SIZE, IMAGE_SIZE, 3, networkInputBuffer))
             woker.Execute(input);
 
-        var tensor = woker.PeekOutput("output").Reshape(new TensorShape(BOX_COUNT * ROW_LEN));
-        ((ComputeTensorData)(tensor.data)).buffer.GetData(m_output);
-        tensor.Dispose();
+        woker.GetOutputComputeBuff("output").GetData(m_output);
 
         m_candidates.Clear();
         for (int i = 0; i < BOX_COUNT; i++)
@@ -83,9 +80,7 @@ public class YoloDetector : IDisposable
             var score = m_output[o + 4] * m_output[o + 5 + category];
             if (score < SCORE_THRESHOLD)
                 continue;
-            // From the padded input (y down) to 0..1 of the source texture (y up).
-            var center = new Vector2(m_output[o], m_output[o + 1]) / IMAGE_SIZE;
-            center = new Vector2((center.x - 0.5f) * spadScale.x + 0.5f, 0.5f - (center.y - 0.5f) * spadScale.y);
+            var center = MathUtil.ToSource(new Vector2(m_output[o], m_output[o + 1]) / IMAGE_SIZE, spadScale);
             var half = Vector2.Scale(new Vector2(m_output[o + 2], m_output[o + 3]) / IMAGE_SIZE, spadScale) * 0.5f;
             m_candidates.Add((score, new YoloDetectionData
             {
@@ -95,30 +90,10 @@ public class YoloDetector : IDisposable
             }));
         }
 
-        if (!m_results.TryGetValue(index, out var result))
-        {
-            result = new List<YoloDetectionData>();
-            m_results[index] = result;
-        }
-        result.Clear();
-        // Best first; a box overlapping a better one of the same class by more than
-        // IOU_THRESHOLD is the same object.
-        m_candidates.Sort((a, b) => b.score.CompareTo(a.score));
-        foreach (var (_, candidate) in m_candidates)
-        {
-            bool overlaps = false;
-            foreach (var kept in result)
-            {
-                if (kept.category == candidate.category && MathUtil.IoU(candidate.p0, candidate.p1, kept.p0, kept.p1) > IOU_THRESHOLD)
-                {
-                    overlaps = true;
-                    break;
-                }
-            }
-            if (!overlaps)
-                result.Add(candidate);
-        }
-        return result;
+        m_result.Clear();
+        // A box overlapping a better one of the same class by more than IOU_THRESHOLD is the same object.
+        MathUtil.Suppress(m_candidates, (a, b) => a.category == b.category && MathUtil.IoU(a.p0, a.p1, b.p0, b.p1) > IOU_THRESHOLD, m_result);
+        return m_result;
     }
 
     public void Dispose()

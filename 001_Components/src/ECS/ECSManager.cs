@@ -58,7 +58,7 @@ namespace Components.Framework.ECS
             s_updateEntities.RemoveAll(entity => entity == null);
             foreach (Entity entity in s_updateEntities.ToArray())
             {
-                if (entity != null && entity.enabled && entity.gameObject.activeInHierarchy)
+                if (entity.enabled && entity.gameObject.activeInHierarchy)
                 {
                     entity.OnUpdate(Time.deltaTime);
                 }

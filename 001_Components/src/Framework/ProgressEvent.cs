@@ -1,18 +1,15 @@
 namespace Components.Framework
 {
     /// <summary>
-    /// A percentage of work done, for the task named by Key.
+    /// A percentage of work done; key names the task, but no handler tells tasks apart.
     /// </summary>
     public class ProgressEvent : IEvent
     {
         public int Progress { get; }
 
-        public string Key { get; }
-
         public ProgressEvent(int progress, string key)
         {
             Progress = progress;
-            Key = key;
         }
     }
 }

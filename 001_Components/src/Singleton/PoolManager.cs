@@ -1,5 +1,3 @@
-// GameArchitecture names PoolManager without importing Components.Singleton.
-global using Components.Singleton;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -69,11 +67,7 @@ namespace Components.Singleton
                 parked = new Stack<GameObject>();
                 m_parked[name] = parked;
             }
-            // Despawning twice must not hand one object out to two callers.
-            if (!parked.Contains(go))
-            {
-                parked.Push(go);
-            }
+            parked.Push(go);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class MathUtil
@@ -35,5 +37,35 @@ public static class MathUtil
         var inter = w * h;
         var union = (p1.x - p0.x) * (p1.y - p0.y) + (q1.x - q0.x) * (q1.y - q0.y) - inter;
         return inter / union;
+    }
+
+    /// <summary>
+    /// The scale that pads the texture's shorter side to a square, as in PoseLandmarker.
+    /// </summary>
+    public static Vector2 PadScale(Texture texture)
+    {
+        return new Vector2(Mathf.Max((float)texture.height / texture.width, 1.0f), Mathf.Max(1.0f, (float)texture.width / texture.height));
+    }
+
+    /// <summary>
+    /// From 0..1 of the padded input (y down) to 0..1 of the source texture (y up).
+    /// </summary>
+    public static Vector2 ToSource(Vector2 p, Vector2 padScale)
+    {
+        return new Vector2((p.x - 0.5f) * padScale.x + 0.5f, 0.5f - (p.y - 0.5f) * padScale.y);
+    }
+
+    /// <summary>
+    /// Non-max suppression: adds the candidates to kept best first, leaving out each that
+    /// overlaps one kept before it.
+    /// </summary>
+    public static void Suppress<T>(List<(float score, T item)> candidates, Func<T, T, bool> overlaps, List<T> kept)
+    {
+        candidates.Sort((a, b) => b.score.CompareTo(a.score));
+        foreach (var (_, candidate) in candidates)
+        {
+            if (!kept.Exists(k => overlaps(candidate, k)))
+                kept.Add(candidate);
+        }
     }
 }
