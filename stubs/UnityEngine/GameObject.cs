@@ -29,8 +29,6 @@ namespace UnityEngine
 
         public Transform transform => (Transform)m_Components[0];
 
-        public GameObject gameObject => this;
-
         public bool activeSelf => m_ActiveSelf;
 
         public bool activeInHierarchy => m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
@@ -62,8 +60,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => m_Components.OfType<T>().FirstOrDefault();
-
-        public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 

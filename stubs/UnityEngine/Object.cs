@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public virtual string name { get; set; }
 
-        public int GetInstanceID() => m_InstanceId;
-
         private static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_Destroyed;
 
         public static implicit operator bool(Object o) => !IsNull(o);
@@ -41,33 +39,13 @@ namespace UnityEngine
             if (!IsNull(obj)) EngineHost.ScheduleDestroy(obj);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj)) EngineHost.DestroyNow(obj);
-        }
-
         /// <summary>There is one scene here that never unloads, so every object already survives.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            if (original is GameObject go) return (T)(Object)Clone(go, parent);
-            if (original is Component c)
-            {
-                var clone = Clone(c.gameObject, parent);
-                return (T)(Object)clone.GetComponents<Component>()[c.gameObject.m_Components.IndexOf(c)];
-            }
-            var copy = (T)Activator.CreateInstance(original.GetType());
-            CopyFields(original, copy, null);
-            copy.name = original.name + "(Clone)";
-            return copy;
-        }
-
-        private static GameObject Clone(GameObject original, Transform parent)
+        /// <summary>Clones a GameObject tree (the game only ever clones prefabs).</summary>
+        public static GameObject Instantiate(GameObject original, Transform parent)
         {
             var map = new Dictionary<Object, Object>();
             var root = CloneTree(original, map);
@@ -117,11 +95,12 @@ namespace UnityEngine
             {
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
-                    f.SetValue(to, CopyValue(f.GetValue(from), map));
+                    if (IsSerialized(f)) f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }
             }
         }
+
+        internal static bool IsSerialized(FieldInfo f) => !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
 
         private static object CopyValue(object value, Dictionary<Object, Object> map)
         {

@@ -55,7 +55,7 @@ namespace UnityEngine
                 var members = new List<MemberInfo>();
                 foreach (var field in objectType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    if (!field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(SerializeField)))) members.Add(field);
+                    if (Object.IsSerialized(field)) members.Add(field);
                 }
                 return members;
             }
