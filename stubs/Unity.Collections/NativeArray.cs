@@ -5,9 +5,7 @@ namespace Unity.Collections
 {
     public enum Allocator
     {
-        Temp,
-        TempJob,
-        Persistent,
+        Temp
     }
 
     public struct NativeArray<T> where T : struct

@@ -53,14 +53,5 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => m_Parameters[name] = value;
 
         public void SetInteger(string name, int value) => m_Parameters[name] = value;
-
-        /// <summary>A trigger is a bool parameter that stays set until a transition uses it; none runs here.</summary>
-        public void SetTrigger(string name) => m_Parameters[name] = true;
-
-        public bool GetBool(string name) => m_Parameters.TryGetValue(name, out var v) && (bool)v;
-
-        public float GetFloat(string name) => m_Parameters.TryGetValue(name, out var v) ? (float)v : 0f;
-
-        public int GetInteger(string name) => m_Parameters.TryGetValue(name, out var v) ? (int)v : 0;
     }
 }

@@ -18,8 +18,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => m_Calls.Add(call);
 
-        public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
-
         public void Invoke()
         {
             foreach (var call in m_Calls.ToArray()) call();
@@ -33,8 +31,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
 
-        public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
-
         public void Invoke(T0 arg0)
         {
             foreach (var call in m_Calls.ToArray()) call(arg0);
@@ -47,8 +43,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction<T0, T1, T2>> m_Calls = new List<UnityAction<T0, T1, T2>>();
 
         public void AddListener(UnityAction<T0, T1, T2> call) => m_Calls.Add(call);
-
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => m_Calls.Remove(call);
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {

@@ -30,7 +30,5 @@ namespace UnityEngine
         }
 
         public void SetMatrix(string name, Matrix4x4 value) => m_Matrices[name] = value;
-
-        public Matrix4x4 GetMatrix(string name) => m_Matrices.TryGetValue(name, out var value) ? value : default;
     }
 }
