@@ -34,7 +34,7 @@ namespace RenderHeads.Media.AVProVideo
     {
         private MediaPlayerEvent m_Events;
         private Mp4Header m_Media;
-        private bool m_AutoPlay, m_Playing, m_Seeked, m_LoadFailed;
+        private bool m_AutoPlay, m_Playing, m_Seeked;
         private double m_Time;
         private Texture2D m_Frame;
 
@@ -59,26 +59,20 @@ namespace RenderHeads.Media.AVProVideo
             catch (IOException)
             {
             }
-            m_LoadFailed = m_Media == null;
             m_AutoPlay = autoPlay;
-            return !m_LoadFailed;
+            return m_Media != null;
         }
 
         public void CloseMedia()
         {
             m_Media = null;
             m_Frame = null;
-            m_Playing = m_Seeked = m_LoadFailed = false;
+            m_Playing = m_Seeked = false;
             m_Time = 0;
         }
 
         private void Update()
         {
-            if (m_LoadFailed)
-            {
-                m_LoadFailed = false;
-                Raise(MediaPlayerEvent.EventType.Error, ErrorCode.LoadFailed);
-            }
             if (m_Media == null) return;
             if (m_Frame == null)
             {
@@ -103,7 +97,7 @@ namespace RenderHeads.Media.AVProVideo
             }
         }
 
-        private void Raise(MediaPlayerEvent.EventType type, ErrorCode error = ErrorCode.None) => Events.Invoke(this, type, error);
+        private void Raise(MediaPlayerEvent.EventType type) => Events.Invoke(this, type, ErrorCode.None);
 
         double IMediaInfo.GetDuration() => m_Media?.Duration ?? 0;
 

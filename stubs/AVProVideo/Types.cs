@@ -1,6 +1,5 @@
 // Stand-in for AVPro Video's media paths, events, error codes and timeline helper (RenderHeads asset, not
 // available here).
-using UnityEngine;
 using UnityEngine.Events;
 
 namespace RenderHeads.Media.AVProVideo
@@ -8,7 +7,6 @@ namespace RenderHeads.Media.AVProVideo
     public enum MediaPathType
     {
         AbsolutePathOrURL,
-        RelativeToPersistentDataFolder,
     }
 
     public class MediaPath
@@ -16,22 +14,16 @@ namespace RenderHeads.Media.AVProVideo
         public MediaPath(string path, MediaPathType pathType)
         {
             Path = path;
-            PathType = pathType;
         }
 
         public string Path { get; }
 
-        public MediaPathType PathType { get; }
-
-        internal string GetResolvedFullPath() => PathType == MediaPathType.RelativeToPersistentDataFolder
-            ? System.IO.Path.Combine(Application.persistentDataPath, Path)
-            : System.IO.Path.GetFullPath(Path);
+        internal string GetResolvedFullPath() => System.IO.Path.GetFullPath(Path);
     }
 
     public enum ErrorCode
     {
         None,
-        LoadFailed,
     }
 
     public class MediaPlayerEvent : UnityEvent<MediaPlayer, MediaPlayerEvent.EventType, ErrorCode>
@@ -42,7 +34,6 @@ namespace RenderHeads.Media.AVProVideo
             FirstFrameReady,
             FinishedSeeking,
             FinishedPlaying,
-            Error,
         }
     }
 
