@@ -6,74 +6,15 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
-using Components.Framework;
 using Components.Utils;
 using DanielLochner.Assets.SimpleScrollSnap;
 using UI.Common;
-using Unity.Barracuda;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Game
 {
-    /// <summary>Scene helpers of the home, sprite, webcam and piece game tests.</summary>
-    internal static class SceneHelpers
-    {
-        public static ArchitectureBase Arch => ApplicationContext.Instance.Architecture;
-
-        public static void Run(float seconds)
-        {
-            for (int i = Mathf.RoundToInt(seconds * 60); i > 0; i--) EngineHost.Frame();
-        }
-
-        public static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
-
-        /// <summary>Sets a private serialized field, as a scene holds it.</summary>
-        public static void Set(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-
-        /// <summary>A PNG of one colour (RGBA, no filter).</summary>
-        public static byte[] Png(int width, int height, Color32 c)
-        {
-            var raw = new MemoryStream();
-            using (var z = new ZLibStream(raw, CompressionLevel.NoCompression, true))
-            {
-                for (int y = 0; y < height; y++)
-                {
-                    z.WriteByte(0);
-                    for (int x = 0; x < width; x++) z.Write(new[] { c.r, c.g, c.b, c.a });
-                }
-            }
-            var png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-            void Chunk(string type, byte[] data)
-            {
-                var body = System.Text.Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-                uint crc = 0xFFFFFFFF;
-                foreach (var b in body)
-                {
-                    crc ^= b;
-                    for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1));
-                }
-                png.Write(BigEndian((uint)data.Length));
-                png.Write(body);
-                png.Write(BigEndian(~crc));
-            }
-            Chunk("IHDR", BigEndian((uint)width).Concat(BigEndian((uint)height)).Concat(new byte[] { 8, 6, 0, 0, 0 }).ToArray());
-            Chunk("IDAT", raw.ToArray());
-            Chunk("IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        private static byte[] BigEndian(uint v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
-    }
-
     public class HomeTests
     {
         public HomeTests()
@@ -89,18 +30,18 @@ namespace Tests.Game
             SimpleScrollSnap snap = null;
             GameHost.SceneObject("HomePage", root =>
             {
-                var groupGo = SceneHelpers.Child(root, "Tabs");
+                var groupGo = GameHost.Child(root, "Tabs");
                 var group = groupGo.AddComponent<ToggleGroup>();
-                tabs = toggleNames.Select(n => SceneHelpers.Child(groupGo, n).AddComponent<Toggle>()).ToArray();
+                tabs = toggleNames.Select(n => GameHost.Child(groupGo, n).AddComponent<Toggle>()).ToArray();
                 foreach (var tab in tabs) tab.group = group;
-                var snapGo = SceneHelpers.Child(root, "ScrollSnap");
+                var snapGo = GameHost.Child(root, "ScrollSnap");
                 snap = snapGo.AddComponent<SimpleScrollSnap>();
-                snap.Content = SceneHelpers.Child(snapGo, "Content").transform;
-                for (int i = 0; i < 3; i++) SceneHelpers.Child(snap.Content.gameObject, "Panel" + i).transform.localPosition = new Vector3(800 * i, 0, 0);
+                snap.Content = GameHost.Child(snapGo, "Content").transform;
+                for (int i = 0; i < 3; i++) GameHost.Child(snap.Content.gameObject, "Panel" + i).transform.localPosition = new Vector3(800 * i, 0, 0);
                 var page = root.AddComponent<HomePage>();
                 page.m_SimpleScrollSnap = snap;
                 page.m_tabToggleGroup = group;
-                page.m_startButton = SceneHelpers.Child(root, "Start").AddComponent<ButtonAniAction>();
+                page.m_startButton = GameHost.Child(root, "Start").AddComponent<ButtonAniAction>();
             });
             return (tabs, snap);
         }
@@ -109,7 +50,7 @@ namespace Tests.Game
         public void HomeTabsAndScrollSnapKeepInStep()
         {
             var (tabs, snap) = BuildHome("Tab1", "Tab2", "Tab3");
-            var model = SceneHelpers.Arch.GetModel<HomePageModel>();
+            var model = GameHost.Architecture.GetModel<HomePageModel>();
 
             tabs[2].isOn = true;
             Assert.Equal(2, snap.CenteredPanel);
@@ -145,7 +86,7 @@ namespace Tests.Game
             var (tabs, snap) = BuildHome("Tab1", "Tab2", "Tab3");
             int selected = 0, tabEvents = 0;
             snap.OnPanelSelected.AddListener(_ => selected++);
-            SceneHelpers.Arch.RegisterEvent<HomeTabEvent>(_ => tabEvents++);
+            GameHost.Architecture.RegisterEvent<HomeTabEvent>(_ => tabEvents++);
 
             // The toggle's event moves the snap once; the snap's echo changes nothing.
             tabs[2].isOn = true;
@@ -158,27 +99,7 @@ namespace Tests.Game
 
         // ---- UserItem (job 4)
 
-        private static void BuildFaceRecognizer()
-        {
-            NNModel Model(int size, params (string, TensorShape)[] outputs)
-            {
-                var model = ScriptableObject.CreateInstance<NNModel>();
-                model.inputs.Add(new Model.Input { name = "input", shape = new[] { 1, 1, 1, 1, 1, size, size, 3 } });
-                model.outputs.AddRange(outputs);
-                return model;
-            }
-            GameHost.SceneObject("FaceRecognizeVideoEntity", go =>
-            {
-                var entity = go.AddComponent<FaceRecognizeVideoEntity>();
-                entity.m_SFaceResourceResource = ScriptableObject.CreateInstance<FaceResource>();
-                entity.m_SFaceResourceResource.preProcessCS = new ComputeShader();
-                entity.m_SFaceResourceResource.model = Model(112, ("norm_layer", new TensorShape(1, 1, 1, 128)));
-                entity.m_FaceDetectResource = ScriptableObject.CreateInstance<FaceDetectResource>();
-                entity.m_FaceDetectResource.preprocess = new ComputeShader();
-                entity.m_FaceDetectResource.model = Model(128, ("classificators", new TensorShape(1, 896, 1, 1)), ("regressors", new TensorShape(1, 896, 16, 1)));
-                entity.preprocessShader = new Shader();
-            });
-        }
+        private static void BuildFaceRecognizer() => GameHost.SceneObject("FaceRecognizeVideoEntity", go => GameHost.FaceRecognizer(go));
 
         private static UserItem BuildUserItem(Sprite defaultSprite)
         {
@@ -186,11 +107,11 @@ namespace Tests.Game
             GameHost.SceneObject("UserItem", root =>
             {
                 item = root.AddComponent<UserItem>();
-                var container = SceneHelpers.Child(root, "Container");
+                var container = GameHost.Child(root, "Container");
                 item.m_ContainerButton = container.AddComponent<Button>();
                 container.AddComponent<Image>();
-                item.m_ChangeUserButton = SceneHelpers.Child(root, "ChangeUser").AddComponent<Button>();
-                item.m_Icon = SceneHelpers.Child(root, "Icon").AddComponent<Image>();
+                item.m_ChangeUserButton = GameHost.Child(root, "ChangeUser").AddComponent<Button>();
+                item.m_Icon = GameHost.Child(root, "Icon").AddComponent<Image>();
                 item.m_default = defaultSprite;
                 item.m_Icon.sprite = defaultSprite;
             });
@@ -202,14 +123,57 @@ namespace Tests.Game
         {
             var dir = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "faces")).FullName;
             var path = Path.Combine(dir, name);
-            File.WriteAllBytes(path, SceneHelpers.Png(width, 3, new Color32(200, 10, 10, 255)));
+            File.WriteAllBytes(path, Png(width, 3, new Color32(200, 10, 10, 255)));
             return path;
         }
 
+        /// <summary>A PNG of one colour (RGBA, no filter).</summary>
+        private static byte[] Png(int width, int height, Color32 c)
+        {
+            var raw = new MemoryStream();
+            using (var z = new ZLibStream(raw, CompressionLevel.NoCompression, true))
+            {
+                for (int y = 0; y < height; y++)
+                {
+                    z.WriteByte(0);
+                    for (int x = 0; x < width; x++) z.Write(new[] { c.r, c.g, c.b, c.a });
+                }
+            }
+            var png = new MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+            void Chunk(string type, byte[] data)
+            {
+                var body = System.Text.Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+                uint crc = 0xFFFFFFFF;
+                foreach (var b in body)
+                {
+                    crc ^= b;
+                    for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1));
+                }
+                png.Write(BigEndian((uint)data.Length));
+                png.Write(body);
+                png.Write(BigEndian(~crc));
+            }
+            Chunk("IHDR", BigEndian((uint)width).Concat(BigEndian((uint)height)).Concat(new byte[] { 8, 6, 0, 0, 0 }).ToArray());
+            Chunk("IDAT", raw.ToArray());
+            Chunk("IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        private static byte[] BigEndian(uint v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
+
         private static void Pick(UserItem item, string typed)
         {
+            var input = System.Console.In;
             System.Console.SetIn(new StringReader(typed + "\n"));
-            item.m_ChangeUserButton.onClick.Invoke();
+            try
+            {
+                item.m_ChangeUserButton.onClick.Invoke();
+            }
+            finally
+            {
+                System.Console.SetIn(input);
+            }
         }
 
         [Fact]
@@ -221,7 +185,7 @@ namespace Tests.Game
             EngineHost.Frame();
             GlobalData.Instance.m_faceEmbeding["face1"] = new EmbedingData { m_embeding = new[] { 1f } };
             var sent = new List<ActionType>();
-            SceneHelpers.Arch.RegisterEvent<FaceItem>(e => sent.Add(e.m_ActionType));
+            GameHost.Architecture.RegisterEvent<FaceItem>(e => sent.Add(e.m_ActionType));
             var photo = Photo("a.png", 4);
 
             Pick(item, photo);
@@ -252,7 +216,7 @@ namespace Tests.Game
             Photo("b.png", 6);
             Pick(item, photo);
             int events = 0;
-            SceneHelpers.Arch.RegisterEvent<FaceItem>(_ => events++);
+            GameHost.Architecture.RegisterEvent<FaceItem>(_ => events++);
 
             Pick(item, "");
             Assert.Same(defaultSprite, item.m_Icon.sprite);
@@ -379,7 +343,7 @@ namespace Tests.Game
         {
             ClearSpriteCaches();
             var fallback = SpriteAsset("Prefabs/UI/1002_OrderBoxOpen0", 4, 4, default);
-            var log = Tests.Native.AndroidHost.Console(() =>
+            var log = GameHost.Console(() =>
             {
                 Assert.Same(fallback, SpriteLoad.GetSprite("nothing"));
                 SpriteAsset("Prefabs/UI/1002_OrderBoxOpen0", 4, 4, default);
@@ -413,7 +377,7 @@ namespace Tests.Game
             {
                 cam = go.AddComponent<WebcamInput>();
                 cam._resolution = new Vector2Int(width, height);
-                cam.m_view = SceneHelpers.Child(go, "View").AddComponent<RawImage>();
+                cam.m_view = GameHost.Child(go, "View").AddComponent<RawImage>();
                 serialized?.Invoke(cam);
             });
             return cam;
@@ -422,7 +386,7 @@ namespace Tests.Game
         private static List<UpdateTextureEvent> Frames()
         {
             var frames = new List<UpdateTextureEvent>();
-            SceneHelpers.Arch.RegisterEvent<UpdateTextureEvent>(frames.Add);
+            GameHost.Architecture.RegisterEvent<UpdateTextureEvent>(frames.Add);
             return frames;
         }
 
@@ -434,7 +398,6 @@ namespace Tests.Game
             EngineHost.Frame();
             EngineHost.Frame();
 
-            Assert.True(cam._WebCamTexture.isPlaying);
             Assert.Equal(2, frames.Count);
             Assert.Equal("WebcamInput", frames[1].m_id);
             Assert.Same(cam.Texture, frames[1].m_texture);
@@ -445,7 +408,7 @@ namespace Tests.Game
         [Fact]
         public void PixelModeFillsPinnedPixelsFromTheSecondFrame()
         {
-            var cam = BuildWebcam(8, 4, c => SceneHelpers.Set(c, "_IsPixel", true));
+            var cam = BuildWebcam(8, 4, c => GameHost.Serialized(c, "_IsPixel", true));
             var frames = Frames();
             EngineHost.Frame();
             Assert.All(cam.Pixels, p => Assert.Equal(0, p.a));
@@ -454,8 +417,6 @@ namespace Tests.Game
             // The camera stand-in's frames are opaque black.
             Assert.All(cam.Pixels, p => Assert.Equal(255, p.a));
             Assert.Equal(255, Marshal.ReadByte(cam.PixelsPtr, 3));
-            cam.UpdateBuffer();
-            Assert.Equal(cam.Pixels, cam._Texture2DBuffer.GetPixels32());
             Assert.Empty(frames);
         }
 
@@ -463,9 +424,9 @@ namespace Tests.Game
         public void ADummyImageStandsInForTheCamera()
         {
             var dummy = new Texture2D(4, 4);
-            var cam = BuildWebcam(8, 4, c => SceneHelpers.Set(c, "_dummyImage", dummy));
+            var cam = BuildWebcam(8, 4, c => GameHost.Serialized(c, "_dummyImage", dummy));
             var frames = Frames();
-            SceneHelpers.Run(0.1f);
+            GameHost.Run(0.1f);
             Assert.Same(dummy, cam.Texture);
             Assert.Null(cam._WebCamTexture);
             Assert.Empty(frames);

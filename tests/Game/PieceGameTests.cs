@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Components.Framework.ECS;
 using Components.Singleton;
 using DG.Tweening;
@@ -20,13 +19,13 @@ namespace Tests.Game
                 entity.m_boxs = new[] { Part(piece, "Box0"), Part(piece, "Box1") };
                 entity.m_colors = new[] { new Color(1, 0, 0, 1), new Color(0, 0, 1, 1) };
                 entity.m_tipsObjs = new[] { Part(piece, "Tip0") };
-                entity.m_lightBeam = SceneHelpers.Child(piece, "Beam").AddComponent<MeshRenderer>();
+                entity.m_lightBeam = GameHost.Child(piece, "Beam").AddComponent<MeshRenderer>();
                 entity.m_lightBeam.sharedMaterial = new Material(new Shader());
             });
             GameHost.Prefab("Prefabs/BlastParticle", blast =>
             {
                 blast.AddComponent<ParticleEntity>();
-                var animated = SceneHelpers.Child(blast, "Animated");
+                var animated = GameHost.Child(blast, "Animated");
                 animated.AddComponent<Animator>();
                 animated.AddComponent<AnimatorAction>();
             });
@@ -34,7 +33,7 @@ namespace Tests.Game
 
         private static GameObject Part(GameObject parent, string name)
         {
-            var part = SceneHelpers.Child(parent, name);
+            var part = GameHost.Child(parent, name);
             part.SetActive(false);
             return part;
         }
@@ -68,14 +67,14 @@ namespace Tests.Game
             var spawner = Spawner();
             var spawns = new List<float>();
             var runs = new HashSet<Sequence>();
-            for (int i = 0; i < 6 * 60; i++)
+            GameHost.RunUntil(() =>
             {
-                EngineHost.Frame();
                 foreach (var piece in spawner.GetComponentsInChildren<PieceEntity>())
                 {
                     if (runs.Add(piece.Tweener)) spawns.Add(Time.time);
                 }
-            }
+                return false;
+            }, maxFrames: 6 * 60);
             // It starts at 3 s, but after 1.5 s it is down to 1.2 s, and from 2 s on it stays at 1 s.
             Assert.InRange(spawns[0] - start, 1.45f, 1.6f);
             Assert.True(spawns.Count >= 4);
@@ -87,7 +86,7 @@ namespace Tests.Game
         {
             var lane = new GameObject("Lane");
             var piece = PieceEntity.Spawn(lane.transform, new Vector3(2, 0, 0), 0);
-            SceneHelpers.Run(0.8f);
+            GameHost.Run(0.8f);
             var hitAt = piece.transform.position;
             Assert.InRange(hitAt.z, 1f, 29f);
 
@@ -100,7 +99,7 @@ namespace Tests.Game
             // Its run stopped with the hit: past the run's end (3 s after the spawn) it has neither moved
             // on nor been despawned again, and the pool holds it once.
             var parkedAt = piece.transform.localPosition;
-            SceneHelpers.Run(2.7f);
+            GameHost.Run(2.7f);
             Assert.Equal(parkedAt, piece.transform.localPosition);
             Assert.Same(piece, PieceEntity.Spawn(lane.transform, Vector3.zero, 0));
             Assert.NotSame(piece, PieceEntity.Spawn(lane.transform, Vector3.zero, 0));
@@ -113,9 +112,9 @@ namespace Tests.Game
             Assert.Equal(new Vector3(1, 2, 3), blast.transform.position);
             Assert.Equal("In", blast.GetComponentInChildren<Animator>().currentState);
 
-            SceneHelpers.Run(blast.m_duration - 0.1f);
+            GameHost.Run(blast.m_duration - 0.1f);
             Assert.True(blast.gameObject.activeSelf);
-            SceneHelpers.Run(0.2f);
+            GameHost.Run(0.2f);
             Assert.False(blast.gameObject.activeSelf);
             Assert.Same(Pool, blast.transform.parent);
             Assert.Same(blast, ParticleEntity.PlayParticle("BlastParticle", Vector3.zero));

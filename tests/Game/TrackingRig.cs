@@ -1,13 +1,10 @@
-// What the tracking tests run on, beside GameHost: scene objects set up before they wake, blank resources,
-// placeholder models, an avatar's face meshes and humanoid bones.
-using System;
+// What the tracking tests run on, beside GameHost: blank landmark and pose resources, an avatar's face
+// meshes and humanoid bones.
 using System.Linq;
-using System.Reflection;
-using Components.Framework;
 using Components.Framework.ECS;
 using Components.Serializable;
-using Unity.Barracuda;
 using UnityEngine;
+using static Tests.Game.GameHost;
 using B = UnityEngine.HumanBodyBones;
 using P = PositionIndex;
 
@@ -30,57 +27,6 @@ namespace Tests.Game
 
         public static readonly string[] MeshNames =
             { "eyebrows_mesh", "eyelashesLower_mesh", "eyeLashesUpper_mesh", "eyeshadow_mesh", "head_mesh", "wetLayer_mesh" };
-
-        /// <summary>The game started through GameHost; its architecture carries the events.</summary>
-        public static ArchitectureBase StartGame()
-        {
-            GameHost.Start();
-            return ApplicationContext.Instance.Architecture;
-        }
-
-        /// <summary>A scene object with T, its fields set before it wakes.</summary>
-        public static T Scene<T>(string name, Action<T> setup = null, Transform parent = null) where T : Component
-        {
-            T component = null;
-            GameHost.SceneObject(name, go =>
-            {
-                go.transform.SetParent(parent);
-                component = go.AddComponent<T>();
-                setup?.Invoke(component);
-            });
-            return component;
-        }
-
-        /// <summary>Sets a private [SerializeField], as the scene file does.</summary>
-        public static void Serialized(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-
-        public static void Frames(int count)
-        {
-            for (int i = 0; i < count; i++) EngineHost.Frame();
-        }
-
-        /// <summary>A placeholder model: declared input and outputs, no weights.</summary>
-        public static NNModel Model(int[] input, params (string name, int length)[] outputs)
-        {
-            var model = ScriptableObject.CreateInstance<NNModel>();
-            if (input != null) model.inputs.Add(new Model.Input { name = "input", shape = input });
-            foreach (var (name, length) in outputs) model.outputs.Add((name, new TensorShape(length)));
-            return model;
-        }
-
-        private static T Asset<T>(Action<T> setup) where T : ScriptableObject
-        {
-            var asset = ScriptableObject.CreateInstance<T>();
-            setup(asset);
-            return asset;
-        }
-
-        public static FaceDetectResource FaceDetect() => Asset<FaceDetectResource>(r =>
-        {
-            r.model = Model(null, ("classificators", 896), ("regressors", 896 * 16));
-            r.preprocess = new ComputeShader();
-        });
 
         public static FaceLandmarkResource FaceLandmark() => Asset<FaceLandmarkResource>(r =>
         {

@@ -4,6 +4,7 @@ using Components;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Game.GameHost;
 using static Tests.Game.TrackingRig;
 using B = UnityEngine.HumanBodyBones;
 using P = PositionIndex;
@@ -39,7 +40,8 @@ namespace Tests.Game
         [Fact]
         public void Job9_FaceMeshNeedsAFace_FCBlendShapeTurnsTheHeadFromTheMesh()
         {
-            var arch = StartGame();
+            GameHost.Start();
+            var arch = Architecture;
             int sent = 0;
             arch.RegisterEvent<FaceMeshEvent>(_ => sent++);
             var camera = Scene<WebcamInput>("Camera");
@@ -73,7 +75,8 @@ namespace Tests.Game
         [Fact]
         public void Job10_BlendShapeEventWeightsListedMeshes_HeadAngleTweens()
         {
-            var arch = StartGame();
+            GameHost.Start();
+            var arch = Architecture;
             var fc = Face<FCBlendShape>(FaceShapes, out var head, out var fcMeshes);
             Face<BlendShapeControl>(ControlShapes, out _, out var controlMeshes);
             Frames(1);
@@ -98,7 +101,8 @@ namespace Tests.Game
         [Fact]
         public void Job11_FastPoseSends136Points_BlendShapeControlHeadFollows()
         {
-            var arch = StartGame();
+            GameHost.Start();
+            var arch = Architecture;
             var sent = new List<Vector2[]>();
             arch.RegisterEvent<FastPoseData>(d => sent.Add(d.m_coords.ToArray()));
             var post = new ComputeShader();
@@ -133,7 +137,8 @@ namespace Tests.Game
         [Fact]
         public void Job12_BodyPoseEventsCarryTheDerivedJoints()
         {
-            var arch = StartGame();
+            GameHost.Start();
+            var arch = Architecture;
             var sent = new List<Vector4[]>();
             arch.RegisterEvent<BodyPoseEvent>(e => sent.Add(e.m_coords.ToArray()));
             var image = new Texture2D(640, 480);
@@ -163,7 +168,8 @@ namespace Tests.Game
         [Fact]
         public void Job13_PoseControlTurnsJointsToThePose_LowScoreJointsGoBackToRest()
         {
-            var arch = StartGame();
+            GameHost.Start();
+            var arch = Architecture;
             var anim = Humanoid(out var nose, out var leftEar, out var rightEar);
             var control = Scene<PoseControl>("PoseControl", p => (p.m_ModelObject, p.m_Nose, p.m_LeftEar, p.m_RightEar) = (anim.gameObject, nose, leftEar, rightEar));
             Frames(1);
@@ -253,7 +259,8 @@ namespace Tests.Game
         [Fact]
         public void BlendShapeTables_EveryNameReachesItsOwnShape()
         {
-            var arch = StartGame();
+            GameHost.Start();
+            var arch = Architecture;
             Face<FCBlendShape>(FaceShapes, out _, out var fc);
             Face<BlendShapeControl>(ControlShapes, out _, out var control);
             Frames(1);
@@ -272,7 +279,8 @@ namespace Tests.Game
         [Fact]
         public void BlendShapeControl_PublishesTheHeadAngleOnlyPastTheThreshold()
         {
-            var arch = StartGame();
+            GameHost.Start();
+            var arch = Architecture;
             var control = Face<BlendShapeControl>(ControlShapes, out _, out _);
             Frames(1);
             arch.SendEvent(new FastPoseData(FastFace(175)));

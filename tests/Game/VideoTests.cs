@@ -8,7 +8,6 @@ using Components.Framework;
 using Components.Framework.ECS;
 using Components.Utils;
 using RenderHeads.Media.AVProVideo;
-using Unity.Barracuda;
 using UnityEngine;
 using Xunit;
 
@@ -39,7 +38,7 @@ namespace Tests.Game
         private static void RunTwoVideos(string dir, string folder, Func<Transform, Entity> spawn, Func<Entity, MediaPath, bool> load)
         {
             var progress = new List<int>();
-            ApplicationContext.Instance.Architecture.RegisterEvent<ProgressEvent>(e => progress.Add(e.Progress));
+            GameHost.Architecture.RegisterEvent<ProgressEvent>(e => progress.Add(e.Progress));
             Transform parent = GameHost.SceneObject("Page", go => { }).transform;
             Entity first = null;
             foreach (var (name, seconds) in new[] { ("first", 2.0), ("second", 1.5) })
@@ -139,7 +138,7 @@ namespace Tests.Game
             var near = Face(new Vector2(0.5f, 0.5f), new[] { 0.99f, 0.05f, 0f });
             var far = Face(new Vector2(0.2f, 0.2f), new[] { 0.5f, 0.5f, 0.7f });
             var none = Face(new Vector2(0.8f, 0.8f), null);
-            var bus = ApplicationContext.Instance.Architecture;
+            var bus = GameHost.Architecture;
             bus.SendEvent(new FaceRecognitionEvent("FaceVideo", new List<FaceRecognition> { far, near, none }, Texture(UpdateTextureEventType.FrameUpdate, 1f)));
             bus.SendEvent(new FaceRecognitionEvent("FaceVideo", new List<FaceRecognition> { far, none }, Texture(UpdateTextureEventType.FrameUpdate, 2f)));
             bus.SendEvent(new FaceRecognitionEvent("OtherVideo", new List<FaceRecognition> { near }, Texture(UpdateTextureEventType.FrameUpdate, 3f)));
@@ -165,8 +164,8 @@ namespace Tests.Game
                 resource.preProcessCS = new ComputeShader();
                 resource.postProcessCS = new ComputeShader();
                 resource.postProcess2CS = new ComputeShader();
-                resource.model = Model(null, ("output", new TensorShape(1, 25200, 85, 1)));
-                Child(root, "Detector").AddComponent<YoloDetectionEntity>().m_YoloDetectionResource = resource;
+                resource.model = GameHost.Model(null, ("output", 25200 * 85));
+                GameHost.Child(root, "Detector").AddComponent<YoloDetectionEntity>().m_YoloDetectionResource = resource;
             });
         }
 
@@ -175,18 +174,7 @@ namespace Tests.Game
             VideoPrefab("Prefabs/Entities/VideoFaceDetect", id, (root, getter) =>
             {
                 root.AddComponent<VideoFaceDetect>().m_mediaPlayerEntity = getter;
-                var faces = ScriptableObject.CreateInstance<FaceDetectResource>();
-                faces.preprocess = new ComputeShader();
-                faces.postprocess1 = new ComputeShader();
-                faces.postprocess2 = new ComputeShader();
-                faces.model = Model(null, ("classificators", new TensorShape(1, 896, 1, 1)), ("regressors", new TensorShape(1, 896, 16, 1)));
-                var recognizer = ScriptableObject.CreateInstance<FaceResource>();
-                recognizer.preProcessCS = new ComputeShader();
-                recognizer.model = Model(new[] { 1, 1, 1, 1, 1, 112, 112, 3 }, ("norm_layer", new TensorShape(1, 1, 1, 128)));
-                var detector = Child(root, "Detector").AddComponent<FaceRecognizeVideoEntity>();
-                detector.m_FaceDetectResource = faces;
-                detector.m_SFaceResourceResource = recognizer;
-                detector.preprocessShader = new Shader();
+                GameHost.FaceRecognizer(GameHost.Child(root, "Detector"));
             });
         }
 
@@ -194,7 +182,7 @@ namespace Tests.Game
         {
             GameHost.Prefab(path, root =>
             {
-                var media = Child(root, "Media");
+                var media = GameHost.Child(root, "Media");
                 var getter = media.AddComponent<MediaFrameGetterEntity>();
                 getter.m_mediaPlayer = media.AddComponent<MediaPlayer>();
                 getter.m_shader = new Shader();
@@ -204,24 +192,6 @@ namespace Tests.Game
                     entity.m_ClassId = id;
                 }
             });
-        }
-
-        private static GameObject Child(GameObject parent, string name)
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return child;
-        }
-
-        private static NNModel Model(int[] input, params (string, TensorShape)[] outputs)
-        {
-            var model = ScriptableObject.CreateInstance<NNModel>();
-            if (input != null)
-            {
-                model.inputs.Add(new Model.Input { name = "input", shape = input });
-            }
-            model.outputs.AddRange(outputs);
-            return model;
         }
 
         private static void StoreFaces(params (string id, float[] vector)[] faces)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Native;
 using Native.Entities.Common;
+using Tests.Game;
 using UnityEngine;
 using Xunit;
 
@@ -19,7 +20,7 @@ namespace Tests.Native
             float banner = -1, dialog = -1;
             AdReward reward = null;
             bool? available = null, preloaded = null, interstitial = null;
-            var log = AndroidHost.Console(() =>
+            var log = GameHost.Console(() =>
             {
                 ads.showInterstitial("level_end", shown => interstitial = shown);
                 Assert.False(interstitial);
@@ -54,7 +55,7 @@ namespace Tests.Native
             float banner = -1, dialog = -1;
             AdReward reward = null;
             var interstitial = false;
-            var log = AndroidHost.Console(() =>
+            var log = GameHost.Console(() =>
             {
                 ads.showBanner("home", height => banner = height);
                 ads.showDialog("pause", height => dialog = height);
@@ -73,21 +74,18 @@ namespace Tests.Native
         {
             AndroidHost.Start();
             CallbackDriver._AdsLoadStat = AdsLoadStat.NotLoad;
-            var offline = AndroidHost.Console(() =>
-            {
-                for (var i = 0; i < 10; i++) EngineHost.Frame();
-            });
+            var offline = GameHost.Console(() => GameHost.Frames(10));
             Assert.Equal(0, AndroidHost.Requests(offline, "preloadADRewardVideo"));
             Assert.Equal(AdsLoadStat.NotLoad, CallbackDriver._AdsLoadStat);
 
             CallbackDriver.isOnline = true;
             try
             {
-                var online = AndroidHost.Console(() =>
+                var online = GameHost.Console(() =>
                 {
                     EngineHost.Frame();
                     Assert.Equal(AdsLoadStat.Loading, CallbackDriver._AdsLoadStat);
-                    for (var i = 0; i < 9; i++) EngineHost.Frame();
+                    GameHost.Frames(9);
                 });
                 // Each no-fill answer sets NotLoad, and the next check asks again.
                 Assert.True(AndroidHost.Requests(online, "preloadADRewardVideo") >= 3);

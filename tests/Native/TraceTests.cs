@@ -5,6 +5,7 @@ using Native.Entities.Base;
 using Native.Entities.Common;
 using Native.Entities.Resp.Ad;
 using Native.Platform;
+using Tests.Game;
 using UltimateJson;
 using UnityEngine;
 using Xunit;
@@ -60,7 +61,7 @@ namespace Tests.Native
                 testSv = new List<TADV> { new TADV { e = "daily_hit", v = 2f, fb = "fb_daily" } }
             }));
             StartDailyWindow(0);
-            var fetch = AndroidHost.Console(() =>
+            var fetch = GameHost.Console(() =>
             {
                 NativeSDK.Instance.initAdConfig(new AdConfig(), null);
                 AndroidHost.RunReplies();
@@ -68,18 +69,18 @@ namespace Tests.Native
             Assert.Contains("\"callNativeMethod\":\"fetchFirebaseRemoteConfig\"", fetch);
 
             Show(new AdDetail { value = 0.5f, currencyCode = "USD" });
-            var first = AndroidHost.Console(() => Show(new AdDetail { value = 0.75f, currencyCode = "USD" }));
+            var first = GameHost.Console(() => Show(new AdDetail { value = 0.75f, currencyCode = "USD" }));
             Assert.Contains("cv=cv-9&", first);
             Assert.Contains("e=tadv_hit&ev=1.25\\\"", first);
             Assert.Contains("\"callNativeMethod\":\"sendTenjinLog\"", first);
             Assert.DoesNotContain("daily_hit", first);
             Assert.Equal(0f, PlayerPrefs.GetFloat("ad_single_price", -1));
 
-            var second = AndroidHost.Console(() => Show(new AdDetail { value = 1f, currencyCode = "USD" }));
+            var second = GameHost.Console(() => Show(new AdDetail { value = 1f, currencyCode = "USD" }));
             Assert.Contains("e=tadv_hit&ev=1\\\"", second);
             Assert.Contains("e=daily_hit&", second);
             Assert.Contains("fb_daily", second);
-            var third = AndroidHost.Console(() => Show(new AdDetail { value = 0.5f, currencyCode = "USD" }));
+            var third = GameHost.Console(() => Show(new AdDetail { value = 0.5f, currencyCode = "USD" }));
             Assert.DoesNotContain("daily_hit", third);
             Assert.DoesNotContain("tadv_hit", third);
         }
