@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine's Animator and HumanBodyBones (Unity engine, not available here): no animation
-// runs; it keeps the bones a host assigns, the state last played and the parameters set.
-using System.Collections.Generic;
-
+// runs; it keeps the bones a host assigns, the state last played; parameters set on it drive nothing.
 namespace UnityEngine
 {
     public enum HumanBodyBones
@@ -36,7 +34,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         [SerializeField] private Transform[] m_Bones = new Transform[(int)HumanBodyBones.LastBone];
-        private readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
 
         /// <summary>Stand-in only: the state last passed to Play.</summary>
         public string currentState { get; private set; }
@@ -48,10 +45,16 @@ namespace UnityEngine
 
         public void Play(string stateName) => currentState = stateName;
 
-        public void SetBool(string name, bool value) => m_Parameters[name] = value;
+        public void SetBool(string name, bool value)
+        {
+        }
 
-        public void SetFloat(string name, float value) => m_Parameters[name] = value;
+        public void SetFloat(string name, float value)
+        {
+        }
 
-        public void SetInteger(string name, int value) => m_Parameters[name] = value;
+        public void SetInteger(string name, int value)
+        {
+        }
     }
 }
