@@ -49,6 +49,8 @@ public class MediaFrameGetterEntity : Entity
                 m_updateTextureEvent.m_type = UpdateTextureEventType.FirstFrameReady;
                 m_updateTextureEvent.m_duration = m_mediaPlayer.Info.GetDuration();
                 m_updateTextureEvent.m_durationFrames = m_mediaPlayer.Info.GetDurationFrames();
+                m_updateTextureEvent.m_currentFrame = m_mediaPlayer.Control.GetCurrentTimeFrames();
+                m_updateTextureEvent.m_currentTime = m_mediaPlayer.Control.GetCurrentTime();
                 this.SendEvent<UpdateTextureEvent>(m_updateTextureEvent);
                 if (m_systemVersion.StartsWith("Windows 10")) {
                     // Starts the seek chain; each FinishedSeeking sends a frame and seeks again

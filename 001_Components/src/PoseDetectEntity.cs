@@ -160,23 +160,7 @@ public class PoseDetectEntity : Components.Framework.ECS.Entity
                     m_BodyPoseEvent[index].m_detect = det;
                     m_BodyPoseEvent[index].m_index = index;
 
-                    var v = poseWorldLandmarks[index];
-                    //头
-                    v[PositionIndex.Neck.Int()] = (v[PositionIndex.RightShoulder.Int()] + v[PositionIndex.LeftShoulder.Int()]) / 2;
-
-                    Vec4 hipCenter = (v[PositionIndex.RightHip.Int()] + v[PositionIndex.LeftHip.Int()]) / 2;
-                    // Hip center is moved 10% of the way from the hip midpoint toward the neck.
-                    v[PositionIndex.HipCenter.Int()] = (v[PositionIndex.Neck.Int()] - hipCenter) * 0.1f + hipCenter;
-
-                    var centerEar = (v[PositionIndex.RightEar.Int()] + v[PositionIndex.LeftEar.Int()]) / 2;
-                    var earDir = Vector3.Normalize(centerEar - v[PositionIndex.Neck.Int()]);
-                    var noseDir = v[PositionIndex.Nose.Int()] - v[PositionIndex.Neck.Int()];
-                    // Head is the neck plus the nose offset projected onto the neck-to-ears
-                    // direction, keeping it on the head axis.
-                    v[PositionIndex.Head.Int()] = v[PositionIndex.Neck.Int()] + (Vec4)(earDir * Vector3.Dot(earDir, noseDir));
-
-                    //脊椎.
-                    v[PositionIndex.Spine.Int()] = (hipCenter + v[PositionIndex.Neck.Int()]) / 2;
+                    DeriveJoints(poseWorldLandmarks[index]);
                     this.SendEvent<BodyPoseEvent>(m_BodyPoseEvent[index]);
                 });
             }
@@ -196,12 +180,35 @@ public class PoseDetectEntity : Components.Framework.ECS.Entity
                     m_BodyPoseEvent[index].m_coords = poseWorldLandmarks[index];
                     m_BodyPoseEvent[index].m_detect = det;
                     m_BodyPoseEvent[index].m_index = index;
-                    // This person's event is sent without the derived neck, hip, head and spine
-                    // points, so those slots keep whatever values they had before.
+                    DeriveJoints(poseWorldLandmarks[index]);
                     this.SendEvent<BodyPoseEvent>(m_BodyPoseEvent[index]);
                 });
             }
             yield return m_WaitForEndOfFrame;
         }
+    }
+
+    /// <summary>
+    /// Fills the four slots past the landmarks with the joints derived from them: neck, hip
+    /// center, head and spine.
+    /// </summary>
+    private static void DeriveJoints(Vec4[] v)
+    {
+        //头
+        v[PositionIndex.Neck.Int()] = (v[PositionIndex.RightShoulder.Int()] + v[PositionIndex.LeftShoulder.Int()]) / 2;
+
+        Vec4 hipCenter = (v[PositionIndex.RightHip.Int()] + v[PositionIndex.LeftHip.Int()]) / 2;
+        // Hip center is moved 10% of the way from the hip midpoint toward the neck.
+        v[PositionIndex.HipCenter.Int()] = (v[PositionIndex.Neck.Int()] - hipCenter) * 0.1f + hipCenter;
+
+        var centerEar = (v[PositionIndex.RightEar.Int()] + v[PositionIndex.LeftEar.Int()]) / 2;
+        var earDir = Vector3.Normalize(centerEar - v[PositionIndex.Neck.Int()]);
+        var noseDir = v[PositionIndex.Nose.Int()] - v[PositionIndex.Neck.Int()];
+        // Head is the neck plus the nose offset projected onto the neck-to-ears
+        // direction, keeping it on the head axis.
+        v[PositionIndex.Head.Int()] = v[PositionIndex.Neck.Int()] + (Vec4)(earDir * Vector3.Dot(earDir, noseDir));
+
+        //脊椎.
+        v[PositionIndex.Spine.Int()] = (hipCenter + v[PositionIndex.Neck.Int()]) / 2;
     }
 }

@@ -13,6 +13,11 @@ namespace Unity.Barracuda
 
         /// <summary>Stand-in only: each output's name and shape; the first is the default output.</summary>
         public List<(string name, TensorShape shape)> outputs = new List<(string name, TensorShape shape)>();
+
+        internal readonly Dictionary<string, float[]> m_NextAnswers = new Dictionary<string, float[]>();
+
+        /// <summary>Stand-in only, the host's call: what the named output answers on the next Execute of a worker of this model (from its start; the rest stays zero).</summary>
+        public void AnswerNext(string output, float[] values) => m_NextAnswers[output] = values;
     }
 
     public class Model
@@ -26,6 +31,7 @@ namespace Unity.Barracuda
         public List<Input> inputs;
         public List<string> outputs;
         internal List<TensorShape> m_OutputShapes;
+        internal NNModel m_Source;
     }
 
     public static class ModelLoader
@@ -35,6 +41,7 @@ namespace Unity.Barracuda
             inputs = model.inputs.Select(i => new Model.Input { name = i.name, shape = (int[])i.shape.Clone() }).ToList(),
             outputs = model.outputs.Select(o => o.name).ToList(),
             m_OutputShapes = model.outputs.Select(o => o.shape).ToList(),
+            m_Source = model,
         };
     }
 }

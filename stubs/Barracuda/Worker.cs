@@ -1,5 +1,6 @@
 // Stand-in for Unity Barracuda's workers (Unity package, not available here): no inference runs; each
-// Execute leaves every declared output a zero tensor held in ComputeTensorData, as the GPU worker holds them.
+// Execute leaves every declared output a zero tensor held in ComputeTensorData, as the GPU worker holds them,
+// unless the host gave the model an answer for it (NNModel.AnswerNext).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -41,11 +42,13 @@ namespace Unity.Barracuda
     internal sealed class ZeroWorker : IWorker
     {
         private readonly List<string> m_Names;
+        private readonly NNModel m_Source;
         private readonly Dictionary<string, Tensor> m_Outputs = new Dictionary<string, Tensor>();
 
         public ZeroWorker(Model model)
         {
             m_Names = model.outputs;
+            m_Source = model.m_Source;
             for (int i = 0; i < m_Names.Count; i++)
             {
                 var shape = model.m_OutputShapes[i];
@@ -59,10 +62,13 @@ namespace Unity.Barracuda
 
         private IWorker Run()
         {
-            foreach (var output in m_Outputs.Values)
+            foreach (var (name, output) in m_Outputs)
             {
-                ((ComputeTensorData)output.data).buffer.SetData(new float[output.shape.length]);
+                var values = new float[output.shape.length];
+                if (m_Source.m_NextAnswers.TryGetValue(name, out var answer)) answer.CopyTo(values, 0);
+                ((ComputeTensorData)output.data).buffer.SetData(values);
             }
+            m_Source.m_NextAnswers.Clear();
             return this;
         }
 

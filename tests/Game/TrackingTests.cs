@@ -45,11 +45,12 @@ namespace Tests.Game
             int sent = 0;
             arch.RegisterEvent<FaceMeshEvent>(_ => sent++);
             var camera = Scene<WebcamInput>("Camera");
+            var (detect, mesh) = (FaceDetect(), FaceLandmark());
             foreach (var useCamera in new[] { false, true })
             {
                 Scene<FaceLandmarkEntity>("FaceMesh", f =>
                 {
-                    (f.m_FaceDetectResource, f.m_FaceLandmarkResource) = (FaceDetect(), FaceLandmark());
+                    (f.m_FaceDetectResource, f.m_FaceLandmarkResource) = useCamera ? (FaceDetect(), FaceLandmark()) : (detect, mesh);
                     (f._vis, f.preprocessShader) = (new ComputeShader(), new Shader());
                     (f.m_useCamera, f.m_image) = (useCamera, new Texture2D(640, 480));
                     Serialized(f, "_webcam", camera);
@@ -62,12 +63,24 @@ namespace Tests.Game
             Assert.Equal(0, sent);
             Near(Vector3.zero, head.localEulerAngles);
 
-            // A mesh as the landmark detector sends it: eye corners 21, 251 and mouth corners 397, 172
-            // of a face turned (20, 30, 10); the head tweens there, pitch and roll mirrored.
+            // The mesh as the landmark postprocess kernel writes it: eye corners 21, 251 and mouth
+            // corners 397, 172 of a face turned (20, 30, 10).
             var (a, b, c) = FacePoints(V(20, 30, 10));
             var coords = new Vector4[468];
             (coords[21], coords[251], coords[397], coords[172]) = (a, b, c - (b - a) * 0.3f, c + (b - a) * 0.3f);
-            arch.SendEvent(new FaceMeshEvent(coords));
+            mesh.postprocess.OnDispatch("0/_Output", () => coords);
+            // One face on the image for one frame: logit 1 (0.73) stays under the detector's 0.75,
+            // logit 3 (0.95) is a face, and its mesh is sent.
+            foreach (var (logit, meshes) in new[] { (1f, 0), (3f, 1) })
+            {
+                var box = new float[16];
+                (box[2], box[3]) = (40, 40);
+                detect.model.AnswerNext("classificators", new[] { logit });
+                detect.model.AnswerNext("regressors", box);
+                Frames(1);
+                Assert.Equal(meshes, sent);
+            }
+            // The head tweens to the detected face, pitch and roll mirrored.
             Frames(45);
             Near(V(340, 30, 350), head.localEulerAngles, 0.01f);
         }
@@ -139,30 +152,50 @@ namespace Tests.Game
         {
             GameHost.Start();
             var arch = Architecture;
-            var sent = new List<Vector4[]>();
-            arch.RegisterEvent<BodyPoseEvent>(e => sent.Add(e.m_coords.ToArray()));
+            var sent = new List<(int index, Vector4[] coords)>();
+            arch.RegisterEvent<BodyPoseEvent>(e => sent.Add((e.m_index, e.m_coords.ToArray())));
             var image = new Texture2D(640, 480);
             var view = Scene<RawImage>("View");
-            Scene<PoseDetectEntity>("Pose", p => (p.m_PoseDetectionResource, p.m_PoseLandmarkResource, p.m_image, p.m_view) = (PoseDetect(), PoseLandmark(), image, view));
+            var (detect, landmark) = (PoseDetect(), PoseLandmark());
+            var pose = Scene<PoseDetectEntity>("Pose", p => (p.m_PoseDetectionResource, p.m_PoseLandmarkResource, p.m_image, p.m_view) = (detect, landmark, image, view));
             Frames(4);
             // Zero scores: the detector counts nobody, so PoseDetectEntity withholds its event.
             Assert.Empty(sent);
             Assert.Same(image, view.texture);
 
-            var landmark = PoseLandmark();
-            Scene<OnePoseDetectEntity>("OnePose", p => (p.m_PoseDetectionResource, p.m_PoseLandmarkResource, p.m_image, p.m_view) = (PoseDetect(), landmark, image, view));
+            // Two people: the suppression kernel counts two into _outputCount, and the smoothing kernel
+            // writes each region's world landmarks (the region the crop kernel was given) into
+            // _postOutput, the four derived slots empty. Both events carry the derived joints.
+            var bodies = new[] { Body(0.9f), Body(0.7f).Select(b => b + new Vector4(1, 0, 2, 0)).ToArray() };
+            detect.postProcess2CS.OnDispatch("0/_outputCount", () => new[] { 2 });
+            landmark.postProcess2CS.OnDispatch("0/_postOutput", () => bodies[(int)landmark.preProcessCS.GetRecorded("_regionindex")].Take((int)P.Neck).Concat(new Vector4[4]).ToArray());
+            pose.humanCount = 2;
+            Frames(3);
+            Assert.Equal(new[] { 0, 1 }, sent.Select(e => e.index).Distinct().Order());
+            foreach (var (index, coords) in sent) Derived(coords, index == 0 ? new Vector4(0, 0, 0, 0.9f) : new Vector4(1, 0, 2, 0.7f));
+            Object.Destroy(pose.gameObject);
+            Frames(2);
+            sent.Clear();
+
+            var onePose = PoseLandmark();
+            Scene<OnePoseDetectEntity>("OnePose", p => (p.m_PoseDetectionResource, p.m_PoseLandmarkResource, p.m_image, p.m_view) = (PoseDetect(), onePose, image, view));
             Frames(2);
             // OnePoseDetectEntity sends its first region whatever the detector found: zeros here.
-            Assert.All(Assert.Single(sent), p => Assert.Equal(new Vector4(), p));
+            Assert.All(Assert.Single(sent).coords, p => Assert.Equal(new Vector4(), p));
 
             // World landmarks as the smoothing kernel writes them into its _postOutput buffer, the four
             // derived slots empty.
             var body = Body(0.9f).Take((int)P.Neck).Concat(new Vector4[4]).ToArray();
-            ((ComputeBuffer)landmark.postProcess2CS.GetRecorded("0/_postOutput")).SetData(body);
+            ((ComputeBuffer)onePose.postProcess2CS.GetRecorded("0/_postOutput")).SetData(body);
             Frames(2);
-            var v = sent.Last();
+            Derived(sent.Last().coords, new Vector4(0, 0, 0, 0.9f));
+        }
+
+        /// <summary>The joints derived from a Body landmark set placed at offset (w its score).</summary>
+        private static void Derived(Vector4[] v, Vector4 offset)
+        {
             foreach (var (joint, y) in new[] { (P.Neck, 1.45f), (P.HipCenter, 0.955f), (P.Head, 1.65f), (P.Spine, 1.175f) })
-                Near(new Vector4(0, y, 0, 0.9f), v[(int)joint]);
+                Near(offset + new Vector4(0, y, 0, 0), v[(int)joint]);
         }
 
         [Fact]

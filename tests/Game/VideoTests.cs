@@ -16,26 +16,40 @@ namespace Tests.Game
     public class VideoTests
     {
         // Jobs 6 and 7: spawn, load an MP4, run frames until the entity parks itself; twice, the second
-        // time from the pool. The inference stand-in's zero outputs hold no object and no face, so the
-        // files keep the video's path, size and duration and no frames.
+        // time from the pool. The network finds one object (one face, near a stored one) on each video's
+        // first frame and nothing after: the file keeps the video's path, size and duration and that
+        // frame, at the player's time, 0, also on the reused instance.
         [Fact]
         public void VideoObjectDetectTurnsAnMp4IntoItsResultFile()
         {
             string dir = GameHost.Start();
-            ObjectPrefab("ObjectVideo");
-            RunTwoVideos(dir, "VideoDetect", parent => VideoObjectDetect.Spawn(parent), (e, path) => ((VideoObjectDetect)e).LoadMedia(path));
+            var model = ObjectPrefab("ObjectVideo").model;
+            // A box of the first supported class, objectness 0.9 x class score 0.9.
+            var row = new float[85];
+            (row[0], row[1], row[2], row[3], row[4], row[5]) = (320, 320, 64, 64, 0.9f, 0.9f);
+            RunTwoVideos(dir, "VideoDetect", parent => VideoObjectDetect.Spawn(parent), (e, path) => ((VideoObjectDetect)e).LoadMedia(path),
+                () => model.AnswerNext("output", row), 0);
         }
 
         [Fact]
         public void VideoFaceDetectTurnsAnMp4IntoItsResultFile()
         {
             string dir = GameHost.Start();
-            FacePrefab("FaceVideo");
-            StoreFaces(("1", new[] { 1f, 0f, 0f }));
-            RunTwoVideos(dir, "FaceDetect", parent => VideoFaceDetect.Spawn(parent), (e, path) => ((VideoFaceDetect)e).LoadMedia(path));
+            var recognizer = FacePrefab("FaceVideo");
+            var stored = new float[128];
+            stored[0] = 1;
+            StoreFaces(("1", stored));
+            var (box, vector) = (new float[16], new float[128]);
+            (box[2], box[3], vector[0], vector[1]) = (40, 40, 0.99f, 0.05f);
+            RunTwoVideos(dir, "FaceDetect", parent => VideoFaceDetect.Spawn(parent), (e, path) => ((VideoFaceDetect)e).LoadMedia(path), () =>
+            {
+                recognizer.m_FaceDetectResource.model.AnswerNext("classificators", new[] { 3f });
+                recognizer.m_FaceDetectResource.model.AnswerNext("regressors", box);
+                recognizer.m_SFaceResourceResource.model.AnswerNext("norm_layer", vector);
+            }, 1);
         }
 
-        private static void RunTwoVideos(string dir, string folder, Func<Transform, Entity> spawn, Func<Entity, MediaPath, bool> load)
+        private static void RunTwoVideos(string dir, string folder, Func<Transform, Entity> spawn, Func<Entity, MediaPath, bool> load, Action seedFirstFrame, int category)
         {
             var progress = new List<int>();
             GameHost.Architecture.RegisterEvent<ProgressEvent>(e => progress.Add(e.Progress));
@@ -48,6 +62,7 @@ namespace Tests.Game
                 Assert.Same(first ?? entity, entity);
                 first = entity;
                 progress.Clear();
+                seedFirstFrame();
                 Assert.True(load(entity, new MediaPath(video, MediaPathType.AbsolutePathOrURL)));
                 Assert.True(GameHost.RunUntil(() => !entity.gameObject.activeSelf, 0.1f));
 
@@ -58,10 +73,52 @@ namespace Tests.Game
                 Assert.Equal(video, saved.m_path);
                 Assert.Equal(new FileInfo(video).Length, saved.m_size);
                 Assert.Equal(seconds, saved.m_duration, 3);
-                Assert.Empty(saved.m_frameDatas);
+                var frame = Assert.Single(saved.m_frameDatas);
+                Assert.Equal(0f, frame.m_time);
+                Assert.Equal(category, Assert.Single(frame.m_detectObjectDatas).m_category);
                 Assert.Equal(video, GlobalData.VideoDetectData.m_path);
                 Assert.Same(Components.Singleton.PoolManager.Instance.transform, entity.transform.parent);
             }
+        }
+
+        // The decode both detectors rest on, over network outputs seeded for a 320x240 frame (padded to
+        // a square, y down): a score under the threshold gives nothing, a box is mapped back onto the
+        // frame (y up, padding taken off), a weaker box overlapping a better one is dropped (objects:
+        // only one of its own class).
+        [Fact]
+        public void DetectorsKeepScoredBoxesOnTheFrameAndDropWeakerOverlaps()
+        {
+            var frame = new Texture2D(320, 240);
+            var yolo = YoloResource();
+            var rows = new float[4 * 85];
+            foreach (var (r, cx, cy, score, category) in new[] { (0, 320f, 160f, 0.9f, 0), (1, 330f, 165f, 0.8f, 0), (2, 330f, 165f, 0.7f, 3), (3, 100f, 100f, 0.45f, 0) })
+            {
+                (rows[r * 85], rows[r * 85 + 1], rows[r * 85 + 2], rows[r * 85 + 3], rows[r * 85 + 4], rows[r * 85 + 5 + category]) = (cx, cy, 128, 96, 1, score);
+            }
+            yolo.model.AnswerNext("output", rows);
+            var objects = new YoloDetector(yolo).ProcessImage(frame, 0);
+            Assert.Equal(new[] { 0, 3 }, objects.Select(o => o.category));
+            Close(new Vector2(0.4f, 0.7333f), objects[0].p0);
+            Close(new Vector2(0.6f, 0.9333f), objects[0].p1);
+
+            // Anchors 0 and 1 sit on the first cell, anchor 2 on the next, anchor 100 at (0.156, 0.219).
+            var faces = GameHost.FaceDetect();
+            var (scores, boxes) = (new float[101], new float[101 * 16]);
+            foreach (var (anchor, logit, dx, dy) in new[] { (0, 3f, 60, 28), (1, 2f, 60, 28), (2, 1f, 0, 0), (100, 2.5f, 0, 0) })
+            {
+                scores[anchor] = logit;
+                (boxes[anchor * 16], boxes[anchor * 16 + 1], boxes[anchor * 16 + 2], boxes[anchor * 16 + 3]) = (dx, dy, 32, 24);
+            }
+            faces.model.AnswerNext("classificators", scores);
+            faces.model.AnswerNext("regressors", boxes);
+            var detector = new FaceDetector(faces);
+            detector.ProcessImage(frame, 0.75f);
+            var found = detector.GetDetects(-1);
+            // Logits 3 and 2.5, best first.
+            Assert.Equal(new[] { 0.9526f, 0.9241f }, found.Select(f => MathF.Round(f.score, 4)));
+            Close(new Vector2(0.5f, 0.8333f), found[0].center);
+            Close(new Vector2(0.25f, 0.25f), found[0].extent);
+            Assert.Equal(found.Take(1), detector.GetDetects(1));
         }
 
         // Job 8: detections of three frames, out of order, saved sorted; the saved data gives the ranges.
@@ -123,8 +180,8 @@ namespace Tests.Game
             Assert.Equal(new Vector2(0.6f, 1f), hit.m_point1);
         }
 
-        // The face vectors come in through the bus as FaceRecognizeVideoEntity sends them (the inference
-        // stand-in finds no face of its own).
+        // The face vectors come in through the bus as FaceRecognizeVideoEntity sends them: several faces
+        // a frame, another instance's frame, a face with no vector.
         [Fact]
         public void VideoFaceDetectRecordsFacesNearAStoredVectorUnderItsId()
         {
@@ -155,27 +212,32 @@ namespace Tests.Game
 
         // The prefabs as the scene holds them: the spawned entity on the root, the player with its frame
         // getter and the detector entity below it, one class id for the three; blank placeholder resources.
-        private static void ObjectPrefab(string id)
+        private static YoloDetectionResource ObjectPrefab(string id)
         {
+            var resource = YoloResource();
             VideoPrefab("Prefabs/Entities/VideoObjectDetect", id, (root, getter) =>
             {
                 root.AddComponent<VideoObjectDetect>().m_mediaPlayerEntity = getter;
-                var resource = ScriptableObject.CreateInstance<YoloDetectionResource>();
-                resource.preProcessCS = new ComputeShader();
-                resource.postProcessCS = new ComputeShader();
-                resource.postProcess2CS = new ComputeShader();
-                resource.model = GameHost.Model(null, ("output", 25200 * 85));
                 GameHost.Child(root, "Detector").AddComponent<YoloDetectionEntity>().m_YoloDetectionResource = resource;
             });
+            return resource;
         }
 
-        private static void FacePrefab(string id)
+        private static YoloDetectionResource YoloResource() => GameHost.Asset<YoloDetectionResource>(r =>
         {
+            (r.preProcessCS, r.postProcessCS, r.postProcess2CS) = (new ComputeShader(), new ComputeShader(), new ComputeShader());
+            r.model = GameHost.Model(null, ("output", 25200 * 85));
+        });
+
+        private static FaceRecognizeVideoEntity FacePrefab(string id)
+        {
+            FaceRecognizeVideoEntity recognizer = null;
             VideoPrefab("Prefabs/Entities/VideoFaceDetect", id, (root, getter) =>
             {
                 root.AddComponent<VideoFaceDetect>().m_mediaPlayerEntity = getter;
-                GameHost.FaceRecognizer(GameHost.Child(root, "Detector"));
+                recognizer = GameHost.FaceRecognizer(GameHost.Child(root, "Detector"));
             });
+            return recognizer;
         }
 
         private static void VideoPrefab(string path, string id, Action<GameObject, MediaFrameGetterEntity> addEntities)
@@ -193,6 +255,8 @@ namespace Tests.Game
                 }
             });
         }
+
+        private static void Close(Vector2 expected, Vector2 actual) => Assert.True((expected - actual).magnitude < 1e-3f, $"{actual} is not {expected}");
 
         private static void StoreFaces(params (string id, float[] vector)[] faces)
         {

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.ComputeShader (Unity engine, not available here): records the values, textures
-// and buffers set on it; there is no GPU, so Dispatch runs nothing.
+// and buffers set on it; there is no GPU, so Dispatch runs nothing and writes only what the host gives it.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,6 +9,7 @@ namespace UnityEngine
     {
         private readonly List<string> m_Kernels = new List<string>();
         private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
+        private readonly Dictionary<string, Func<Array>> m_Writes = new Dictionary<string, Func<Array>>();
 
         /// <summary>Stand-in only: what was last set under name (kernel-bound textures and buffers under "kernel/name").</summary>
         public object GetRecorded(string name) => m_Values.TryGetValue(name, out var value) ? value : null;
@@ -33,9 +35,16 @@ namespace UnityEngine
 
         public void SetBuffer(int kernelIndex, string name, ComputeBuffer buffer) => m_Values[kernelIndex + "/" + name] = buffer;
 
-        /// <summary>No GPU here: nothing runs.</summary>
+        /// <summary>Stand-in only, the host's call: what each Dispatch writes into the buffer bound under "kernel/name" (null: nothing).</summary>
+        public void OnDispatch(string name, Func<Array> write) => m_Writes[name] = write;
+
+        /// <summary>No GPU here: nothing runs; the host's writes for this kernel's bound buffers are made.</summary>
         public void Dispatch(int kernelIndex, int threadGroupsX, int threadGroupsY, int threadGroupsZ)
         {
+            foreach (var (name, write) in m_Writes)
+            {
+                if (name.StartsWith(kernelIndex + "/") && GetRecorded(name) is ComputeBuffer buffer && write() is Array data) buffer.SetData(data);
+            }
         }
     }
 }
