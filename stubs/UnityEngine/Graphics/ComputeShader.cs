@@ -35,7 +35,7 @@ namespace UnityEngine
 
         public void SetBuffer(int kernelIndex, string name, ComputeBuffer buffer) => m_Values[kernelIndex + "/" + name] = buffer;
 
-        /// <summary>Stand-in only, the host's call: what each Dispatch writes into the buffer bound under "kernel/name" (null: nothing).</summary>
+        /// <summary>Stand-in only, the host's call: what each Dispatch writes into the buffer bound under "kernel/name".</summary>
         public void OnDispatch(string name, Func<Array> write) => m_Writes[name] = write;
 
         /// <summary>No GPU here: nothing runs; the host's writes for this kernel's bound buffers are made.</summary>
@@ -43,7 +43,7 @@ namespace UnityEngine
         {
             foreach (var (name, write) in m_Writes)
             {
-                if (name.StartsWith(kernelIndex + "/") && GetRecorded(name) is ComputeBuffer buffer && write() is Array data) buffer.SetData(data);
+                if (name.StartsWith(kernelIndex + "/") && GetRecorded(name) is ComputeBuffer buffer) buffer.SetData(write());
             }
         }
     }
