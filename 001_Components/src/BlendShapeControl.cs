@@ -223,9 +223,7 @@ public class BlendShapeControl : Entity
         if (face_width != -1 && face_height != -1)
         {
             faceSize = new Vector2(face_width, face_height);
-            // The vertical centre is 0.6 times the sum of the two y values, not their average; for
-            // y values 100 and 110 this gives 126 rather than 105.
-            faceCenter = new Vector2((points[17].x + points[34].x) / 2, (points[26].y + points[42].y) * 0.6f);
+            faceCenter = new Vector2((points[17].x + points[34].x) / 2, (points[26].y + points[42].y) / 2);
             // Point 0 is the reference whose offset from faceCenter, scaled by faceSize, gives yaw
             // and pitch; if it is missing, x and z keep the bone's current values.
             if (points[0].x >= 0 && points[0].y >= 0)
@@ -277,7 +275,8 @@ public class BlendShapeControl : Entity
         // zero duration.
         var dis= Quaternion.Angle(m_headBone.localRotation, Quaternion.Euler(angle));
 
-       // Each new angle starts another tween on the same bone without stopping the previous one.
+       // A new angle stops the bone's running tween, so the latest target wins.
+       m_headBone.DOKill();
        m_headBone.DOLocalRotate(angle, dis/60).SetEase(Ease.Linear);
     }
 

@@ -234,9 +234,9 @@ public class FCBlendShape : Entity
         // a steady 60 degrees per second whatever the jump size, and a zero-degree difference
         // gives a zero-length tween.
         float timeCost = Quaternion.Angle(m_headBone.localRotation, Quaternion.Euler(angle));
-        // A new tween is started on every call without killing the previous one, so at landmark
-        // frame rates several rotations on the same bone may be live at once; DOLocalRotate takes
+        // A new call stops the bone's running tween, so the latest target wins; DOLocalRotate takes
         // Euler angles, so the target is applied in local space relative to the parent bone.
+        m_headBone.DOKill();
         m_headBone.DOLocalRotate(angle, timeCost / 60).SetEase(Ease.Linear);
     }
     public void UpdateBrowDownLeft(float value)

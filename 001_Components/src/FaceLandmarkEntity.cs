@@ -118,6 +118,7 @@ public class FaceLandmarkEntity : Entity
         }
 
         outputTexture = null;
+        _cropRT.Release();
     }
 
     private void LateUpdate()

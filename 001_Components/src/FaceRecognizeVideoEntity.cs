@@ -110,5 +110,7 @@ public class FaceRecognizeVideoEntity:Entity
     void OnDestroy()
     {
         m_SFaceRecognize.Dispose();
+        m_FaceDetector.Dispose();
+        _cropRT.Release();
     }
 }

@@ -58,7 +58,7 @@ public class GlobalData
     /// <returns></returns>
     public static GlobalData LoadData()
     {
-        // A FormatException while reading leaves _Instance unchanged, possibly null.
+        // An unreadable file (FormatException) gives defaults, left unsaved until the next save.
         if (File.Exists(_DataPath))
         {
             try
@@ -68,6 +68,8 @@ public class GlobalData
             }
             catch (System.FormatException)
             {
+                _Instance = new GlobalData();
+                _Instance.Init();
             }
         }
         else

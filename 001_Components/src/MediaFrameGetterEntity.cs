@@ -110,9 +110,10 @@ public class MediaFrameGetterEntity : Entity
              double target = m_mediaPlayer.Control.GetCurrentTime() + deltaTime;
              target = Math.Max(target, range.startTime);
              // Clamps to the timeline; with start 0, duration 10 and current 9.5 plus 1, the
-             // target becomes 10.
+             // target becomes 10. At the end no seek is made, which ends the seek chain.
              target = Math.Min(target, range.startTime + m_updateTextureEvent.m_duration);
-             m_mediaPlayer.Control.Seek(target);
+             if (target > m_mediaPlayer.Control.GetCurrentTime())
+                 m_mediaPlayer.Control.Seek(target);
          }
      }
  

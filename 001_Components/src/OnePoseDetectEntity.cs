@@ -108,7 +108,7 @@ public class OnePoseDetectEntity : Entity
             // Only the first detected region is processed, whatever maxRegionCount is.
             int i = 0;
 
-            m_PoseLandmarker.ProcessImage(image, m_PoseDetector.poseRegionBuffer, i);
+            m_PoseLandmarker.ProcessImage(image, m_PoseDetector.poseRegionBuffer, i, i);
 
             //获取计算结果
             m_PoseLandmarker.worldLandmarkBuffer1[i].GetArrayData(m_PoseLandmarker.vertexCount + 4, poseWorldLandmarks[i], 0, 0);

@@ -143,14 +143,16 @@ public class PoseDetectEntity : Components.Framework.ECS.Entity
             if (count1 > 0)
             {
                 int index = 0;
-                m_PoseLandmarker.ProcessImage(texture, m_PoseDetector.poseRegionBuffer, index);
+                int region = 0;
                 PoseDetection det = poseDetections[0];
                 // With two people, the leftmost detection by center.x is chosen as person 0, so
-                // each character follows a stable side.
-                if (poseDetections.Length > 1 && humanCount > 1 && poseDetections[0].center.x > poseDetections[1].center.x)
+                // each character follows a stable side; its region gives the landmarks.
+                if (count1 > 1 && humanCount > 1 && poseDetections[0].center.x > poseDetections[1].center.x)
                 {
                     det = poseDetections[1];
+                    region = 1;
                 }
+                m_PoseLandmarker.ProcessImage(texture, m_PoseDetector.poseRegionBuffer, index, region);
                 // The readback finishes in a later frame; the callback captures index and det, and
                 // the same array is reused and overwritten on each readback.
                 AsyncGPUReadback.Request(m_PoseLandmarker.worldLandmarkBuffer1[index], (request) =>
@@ -167,12 +169,14 @@ public class PoseDetectEntity : Components.Framework.ECS.Entity
             if (count1 > 1 && humanCount > 1)
             {
                 int index = 1;
-                m_PoseLandmarker.ProcessImage(texture, m_PoseDetector.poseRegionBuffer, index);
+                int region = 1;
                 PoseDetection det = poseDetections[1];
                 if (poseDetections[0].center.x > poseDetections[1].center.x)
                 {
                     det = poseDetections[0];
+                    region = 0;
                 }
+                m_PoseLandmarker.ProcessImage(texture, m_PoseDetector.poseRegionBuffer, index, region);
 
                 AsyncGPUReadback.Request(m_PoseLandmarker.worldLandmarkBuffer1[index], (request) =>
                 {

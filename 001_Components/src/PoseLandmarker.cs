@@ -94,10 +94,10 @@ public class PoseLandmarker : IDisposable
     }
 
     /// <summary>
-    /// index selects both the region read from poseRegionBuffer and the per-region buffers, so it
+    /// region selects the region read from poseRegionBuffer and index the per-region buffers; both
     /// must be below maxRegionCount. Each call advances the smoothing window for that index.
     /// </summary>
-    public void ProcessImage(Texture inputTexture, ComputeBuffer poseRegionBuffer, int index)
+    public void ProcessImage(Texture inputTexture, ComputeBuffer poseRegionBuffer, int index, int region)
     {
         //create input image tensor
         {
@@ -109,7 +109,7 @@ public class PoseLandmarker : IDisposable
 
             cs.SetVector("_spadScale", spadScale);
             cs.SetTexture(0, "_inputTexture", inputTexture);
-            cs.SetInt("_regionindex", index);
+            cs.SetInt("_regionindex", region);
             cs.SetBuffer(0, "_cropRegion", poseRegionBuffer);
             cs.SetBuffer(0, "_cropedTextureBuffer", networkInputBuffer);
 
@@ -207,6 +207,12 @@ public class PoseLandmarker : IDisposable
         {
             outputBuffer[i]?.Dispose();
             worldLandmarkBuffer[i]?.Dispose();
+            outputBuffer1?[i].Dispose();
+            rvfWindowBuffer?[i].Dispose();
+            lastValueScale?[i].Dispose();
+            worldLandmarkBuffer1?[i].Dispose();
+            rvfWindowWorldBuffer?[i].Dispose();
+            lastValueScaleWorld?[i].Dispose();
         }
         outputBuffer = null;
         worldLandmarkBuffer = null;

@@ -80,10 +80,17 @@ public class VideoFaceDetect : Entity
                     this.SendEvent(new ProgressEvent((int)(100d * data.m_textureData.m_currentTime / data.m_textureData.m_duration), "default"));
                     break;
                 case UpdateTextureEventType.Finished:
-                    m_VideoDetectData.Completed(NativePersistent.PathForFile(Path.GetFileNameWithoutExtension(m_path) + ".bytes", "FaceDetect"));
-                    this.SendEvent(new ProgressEvent(100, "default"));
-                    // Returning to the pool triggers OnDisable, which unregisters this handler.
-                    DeSpawn();
+                    try
+                    {
+                        m_VideoDetectData.Completed(NativePersistent.PathForFile(Path.GetFileNameWithoutExtension(m_path) + ".bytes", "FaceDetect"));
+                        this.SendEvent(new ProgressEvent(100, "default"));
+                    }
+                    finally
+                    {
+                        // Returning to the pool, also when the results can't be written, triggers
+                        // OnDisable, which unregisters this handler.
+                        DeSpawn();
+                    }
                     break;
             }
         }

@@ -85,10 +85,17 @@ public class VideoObjectDetect : Entity
                     this.SendEvent(new ProgressEvent((int)(100d * data.m_textureData.m_currentTime / data.m_textureData.m_duration), "default"));
                     break;
                 case UpdateTextureEventType.Finished:
-                    m_VideoDetectData.Completed(NativePersistent.PathForFile(Path.GetFileNameWithoutExtension(m_path) + ".bytes", "VideoDetect"));
-                    this.SendEvent(new ProgressEvent(100, "default"));
-                    // Despawning disables the entity, and OnDisable then unregisters this handler.
-                    DeSpawn();
+                    try
+                    {
+                        m_VideoDetectData.Completed(NativePersistent.PathForFile(Path.GetFileNameWithoutExtension(m_path) + ".bytes", "VideoDetect"));
+                        this.SendEvent(new ProgressEvent(100, "default"));
+                    }
+                    finally
+                    {
+                        // Despawning, also when the results can't be written, disables the entity,
+                        // and OnDisable then unregisters this handler.
+                        DeSpawn();
+                    }
                     break;
             }
         }

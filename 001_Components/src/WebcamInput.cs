@@ -60,13 +60,15 @@ public sealed class WebcamInput : Entity
     {
         if (_WebCamTexture != null) Destroy(_WebCamTexture);
         if (_buffer != null) Destroy(_buffer);
+        if (_Texture2DBuffer != null) Destroy(_Texture2DBuffer);
+        if (pixelHandle.IsAllocated) pixelHandle.Free();
     }
 
     void InitPixel()
     {
         _cameraPixels = new Color32[_WebCamTexture.width * _WebCamTexture.height];
         _Texture2DBuffer = new Texture2D(_WebCamTexture.width, _WebCamTexture.height, TextureFormat.RGBA32, false);
-        // Pinned so PixelsPtr stays valid for native readers. The handle is never freed here.
+        // Pinned so PixelsPtr stays valid for native readers; OnDestroy frees the handle.
         pixelHandle = GCHandle.Alloc(_cameraPixels, GCHandleType.Pinned);
         pixelPtr = pixelHandle.AddrOfPinnedObject();
     }

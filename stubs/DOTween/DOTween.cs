@@ -35,6 +35,14 @@ namespace DG.Tweening
             s_Tweens.RemoveAll(t => t.m_Killed);
         }
 
+        internal static void Kill(Object target)
+        {
+            foreach (var tween in s_Tweens)
+            {
+                if (tween is Tweener tweener && tweener.m_Target == target) tween.m_Killed = true;
+            }
+        }
+
         internal static void KillAll()
         {
             foreach (var tween in s_Tweens) tween.m_Killed = true;
@@ -57,6 +65,9 @@ namespace DG.Tweening
                 var from = target.localPosition;
                 return p => target.localPosition = from + (endValue - from) * p;
             });
+
+        /// <summary>Stops the target's running tweens where they are, without calling back.</summary>
+        public static void DOKill(this Component target) => DOTween.Kill(target);
 
         /// <summary>Turns each Euler angle the short way round, as RotateMode.Fast does.</summary>
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration) =>

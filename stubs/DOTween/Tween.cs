@@ -48,7 +48,7 @@ namespace DG.Tweening
     /// <summary>Tweens one value of a target from where it is when the tween starts to an end value.</summary>
     public class Tweener : Tween
     {
-        private readonly Object m_Target;
+        internal readonly Object m_Target;
         private readonly float m_Duration;
         private readonly Func<Action<float>> m_Startup;
         private Action<float> m_Apply;

@@ -267,7 +267,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void GlobalDataIsRecreatedAfterDeleteAndLeavesUnreadableContentAlone()
+        public void GlobalDataIsRecreatedAfterDeleteAndStartsAnewOverUnreadableContent()
         {
             var path = GlobalDataPath;
             GlobalData.Delete();
@@ -280,8 +280,10 @@ namespace Tests.Game
 
             File.WriteAllText(path, "not json");
             GlobalData.Instance = null;
-            Assert.Null(GlobalData.Instance);
+            Assert.Empty(GlobalData.Instance.m_faceEmbeding);
             Assert.Equal("not json", File.ReadAllText(path));
+            GlobalData.SaveData();
+            Assert.Empty(SavedGlobalData().m_faceEmbeding);
             GlobalData.Delete();
         }
 

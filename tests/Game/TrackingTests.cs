@@ -28,12 +28,12 @@ namespace Tests.Game
             return (V(0.5f, 0.5f) - q * V(0.5f, 0), V(0.5f, 0.5f) + q * V(0.5f, 0), V(0.5f, 0.5f) - q * V(0, 1));
         }
 
-        /// <summary>FastPose points: eyes (26, 42) level, face height (17, 34) 200, nose (0) noseX; the rest missing.</summary>
+        /// <summary>FastPose points: eyes (26, 42) level, face height (17, 34) 200, nose (0) noseX, 20 below the eyes; the rest missing.</summary>
         private static Vector2[] FastFace(float noseX)
         {
             var points = Enumerable.Repeat(new Vector2(-1, -1), 136).ToArray();
             (points[26], points[42], points[17], points[34], points[0]) =
-                (new Vector2(100, 200), new Vector2(200, 200), new Vector2(150, 100), new Vector2(150, 300), new Vector2(noseX, 240));
+                (new Vector2(100, 200), new Vector2(200, 200), new Vector2(150, 100), new Vector2(150, 300), new Vector2(noseX, 220));
             return points;
         }
 
@@ -107,8 +107,10 @@ namespace Tests.Game
             fc.HeadAngleProperty.Value = V(0, -30);
             Frames(16);
             Assert.InRange(head.localEulerAngles.y, 340, 350);
-            Frames(20);
-            Near(V(0, 330), head.localEulerAngles, 0.01f);
+            // A new angle while turning: the head stops there, not at the old target.
+            fc.HeadAngleProperty.Value = V(0, -20);
+            Frames(40);
+            Near(V(0, 340), head.localEulerAngles, 0.01f);
         }
 
         [Fact]
@@ -142,9 +144,10 @@ namespace Tests.Game
             ((ComputeBuffer)post.GetRecorded("0/_coords")).SetData(points);
             Frames(40);
             Assert.Equal(points, sent.Last());
-            float yaw = Mathf.Sin(0.5f) * 180 / Mathf.PI;
-            Near(V(yaw, 0), control.HeadAngleProperty.Value);
-            Near(V(yaw, 0), head.localEulerAngles, 0.01f);
+            // Pitch from the nose's drop below the eye line over 0.3 of the face height.
+            float yaw = Mathf.Sin(0.5f) * 180 / Mathf.PI, pitch = Mathf.Sin(-1 / 3f) * 180 / Mathf.PI;
+            Near(V(yaw, 0, pitch), control.HeadAngleProperty.Value);
+            Near(V(yaw, 0, 360 + pitch), head.localEulerAngles, 0.01f);
         }
 
         [Fact]
@@ -152,8 +155,8 @@ namespace Tests.Game
         {
             GameHost.Start();
             var arch = Architecture;
-            var sent = new List<(int index, Vector4[] coords)>();
-            arch.RegisterEvent<BodyPoseEvent>(e => sent.Add((e.m_index, e.m_coords.ToArray())));
+            var sent = new List<(int index, Vector4[] coords, float x)>();
+            arch.RegisterEvent<BodyPoseEvent>(e => sent.Add((e.m_index, e.m_coords.ToArray(), e.m_detect.center.x)));
             var image = new Texture2D(640, 480);
             var view = Scene<RawImage>("View");
             var (detect, landmark) = (PoseDetect(), PoseLandmark());
@@ -163,16 +166,29 @@ namespace Tests.Game
             Assert.Empty(sent);
             Assert.Same(image, view.texture);
 
-            // Two people: the suppression kernel counts two into _outputCount, and the smoothing kernel
-            // writes each region's world landmarks (the region the crop kernel was given) into
-            // _postOutput, the four derived slots empty. Both events carry the derived joints.
+            // Two people, the first found right of the second: the suppression kernel writes both into
+            // _output and _outputCount, and the smoothing kernel writes each region's world landmarks
+            // (the region the crop kernel was given) into _postOutput, the four derived slots empty.
+            // Person 0 is the left one, with its own region's landmarks; both carry the derived joints.
             var bodies = new[] { Body(0.9f), Body(0.7f).Select(b => b + new Vector4(1, 0, 2, 0)).ToArray() };
+            detect.postProcess2CS.OnDispatch("0/_output", () => new[] { new PoseDetection { center = new Vector2(0.7f, 0.5f) }, new PoseDetection { center = new Vector2(0.3f, 0.5f) } });
             detect.postProcess2CS.OnDispatch("0/_outputCount", () => new[] { 2 });
             landmark.postProcess2CS.OnDispatch("0/_postOutput", () => bodies[(int)landmark.preProcessCS.GetRecorded("_regionindex")].Take((int)P.Neck).Concat(new Vector4[4]).ToArray());
             pose.humanCount = 2;
             Frames(3);
             Assert.Equal(new[] { 0, 1 }, sent.Select(e => e.index).Distinct().Order());
-            foreach (var (index, coords) in sent) Derived(coords, index == 0 ? new Vector4(0, 0, 0, 0.9f) : new Vector4(1, 0, 2, 0.7f));
+            foreach (var (index, coords, x) in sent)
+            {
+                Assert.Equal(index == 0 ? 0.3f : 0.7f, x);
+                Derived(coords, index == 0 ? new Vector4(1, 0, 2, 0.7f) : new Vector4(0, 0, 0, 0.9f));
+            }
+            // The left one walks off: the one found is person 0, not the detection read last frame.
+            detect.postProcess2CS.OnDispatch("0/_outputCount", () => new[] { 1 });
+            Frames(1);
+            sent.Clear();
+            Frames(2);
+            Assert.Equal((0, 0.7f), (Assert.Single(sent).index, sent[0].x));
+            Derived(sent[0].coords, new Vector4(0, 0, 0, 0.9f));
             Object.Destroy(pose.gameObject);
             Frames(2);
             sent.Clear();

@@ -39,13 +39,14 @@ namespace Components
 
         public static float[] GetOutput(this IWorker worker, string name)
         {
-            using var tensor = worker.PeekOutput(name);
+            // The peeked tensor belongs to the worker, which frees it.
+            var tensor = worker.PeekOutput(name);
             return tensor.ToReadOnlyArray();
         }
 
         public static ComputeBuffer GetOutputComputeBuff(this IWorker worker, string name, ComputeBuffer outBuffer = null)
         {
-            using var tensor = worker.PeekOutput(name);
+            var tensor = worker.PeekOutput(name);
             // When the data is already in a compute buffer, the tensor's own buffer is returned
             // instead of outBuffer. Otherwise outBuffer must be non-null and large enough.
             if (tensor.tensorOnDevice is ComputeTensorData)
