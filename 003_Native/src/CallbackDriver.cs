@@ -67,7 +67,14 @@ namespace Native
                             Debug.Log("starry-unity  CallbackQueue Invoke");
                             // The action runs with the lock held, so a push from another thread
                             // waits until it returns.
-                            result.Invoke();
+                            try
+                            {
+                                result.Invoke();
+                            }
+                            catch (Exception e)
+                            {
+                                Debug.LogError(e);
+                            }
                             result = null;
                         }
                     }

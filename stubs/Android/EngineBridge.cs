@@ -26,6 +26,9 @@ namespace com.starry.game.engine
         /// <summary>Host setting: the folder uploadAWS writes into; null means persistentDataPath/aws.</summary>
         public static string uploadFolder;
 
+        /// <summary>Host setting: an unfilled ad answers no data, as a host may.</summary>
+        public static bool adNoData;
+
         private static readonly HttpClient s_Http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         private static readonly Dictionary<string, long> s_Bought = new Dictionary<string, long>();
         private static JObject s_AdConfig;
@@ -95,7 +98,7 @@ namespace com.starry.game.engine
                         ["event"] = "showadfail", ["adType"] = kind.AdType, ["slot"] = p?["slot"],
                         ["adTag"] = s_AdConfig?["adg"], ["posId"] = s_AdConfig?.SelectToken(kind.Ids + "[0].adId")
                     });
-                    return (false, "no fill", JToken.Parse(kind.Data));
+                    return (false, "no fill", adNoData ? null : JToken.Parse(kind.Data));
                 case "purchaseGoodsGooglePay": case "queryPurchaseDetailGooglePay":
                     var sku = (string)p["sku"];
                     return s_Bought.ContainsKey(sku) ? (true, "success", Purchase(sku)) : (false, "unpaid: " + sku, null);

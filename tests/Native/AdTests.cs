@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using com.starry.game.engine;
 using Native;
 using Native.Entities.Common;
 using Tests.Game;
@@ -43,6 +44,39 @@ namespace Tests.Native
             Assert.Equal((1, 1), (AndroidHost.Requests(log, "preloadADBannerView"), AndroidHost.Requests(log, "preloadADDialogView")));
             Assert.Contains("e=showadfail&ev=adg-g1 pid- adtype-rv adid-rv-1 slotid-revive error-0 msg-no fill", log);
             Assert.Contains("e=showadfail&ev=adg-g1 pid- adtype-banner adid- slotid-home error-0 msg-no fill", log);
+
+            // No fill answered with no data, then off Android (a null answer): each show still answers.
+            (banner, dialog, reward) = (-1, -1, null);
+            EngineBridge.adNoData = true;
+            try
+            {
+                log = GameHost.Console(() =>
+                {
+                    ads.showBanner("home", height => banner = height);
+                    ads.showDialog("pause", height => dialog = height);
+                    ads.showRewardVideo("revive", r => reward = r);
+                    AndroidHost.RunReplies();
+                });
+            }
+            finally
+            {
+                EngineBridge.adNoData = false;
+            }
+            Assert.Equal((0f, 0f), (banner, dialog));
+            Assert.Equal((false, true), (reward.canReward, reward.adError));
+            Assert.Equal((1, 1), (AndroidHost.Requests(log, "preloadADBannerView"), AndroidHost.Requests(log, "preloadADDialogView")));
+
+            Application.platform = RuntimePlatform.LinuxPlayer;
+            (banner, dialog, reward, available, preloaded, interstitial) = (-1, -1, null, null, null, null);
+            ads.showInterstitial("level_end", shown => interstitial = shown);
+            ads.showBanner("home", height => banner = height);
+            ads.showDialog("pause", height => dialog = height);
+            ads.showRewardVideo("revive", r => reward = r);
+            ads.checkADRewardVideoAvailable(a => available = a);
+            ads.preloadADRewardVideo(p => preloaded = p);
+            Assert.Equal((0f, 0f), (banner, dialog));
+            Assert.Equal((false, true), (reward.canReward, reward.adError));
+            Assert.Equal((false, false, false), (available, preloaded, interstitial));
         }
 
         [Fact]

@@ -18,6 +18,7 @@ namespace Tests.Native
             var log = AnalyticsApi.sendFacebookLog(new AnalyticsEvent(CommonEventType.common, "level_up"));
             Assert.Equal("sendFacebookLog", log.callNativeMethod);
             Assert.StartsWith("sendFacebookLog_", Assert.Single(log.nativeCallbackMethod));
+            Assert.StartsWith("checkADRewardVideoAvailable_super_", AdApi.checkADRewardVideoAvailable().nativeCallbackMethod[1]);
             var logParams = JObject.Parse(log.callParams);
             Assert.Equal("level_up", (string)logParams["event"]);
             Assert.Equal("common", (string)logParams["eventType"]);

@@ -64,6 +64,12 @@ namespace Tests.Native
             Assert.Equal(new[] { "copy 1" }, answers);
             EngineHost.Frame();
             Assert.Equal(new[] { "copy 1", "exit 1" }, answers);
+
+            // A callback that throws stops no later reply.
+            NativeSDK.Instance.CommonSDK.exitGame<object>(res => throw new InvalidOperationException("caller fault"));
+            NativeSDK.Instance.CommonSDK.exitGame<object>(res => answers.Add("exit " + res.code));
+            AndroidHost.RunReplies();
+            Assert.Equal(3, answers.Count);
         }
 
         [Fact]

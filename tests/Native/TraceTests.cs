@@ -15,9 +15,9 @@ namespace Tests.Native
     /// <summary>Revenue tracing of shown ads; the host never fills one, so the shows come straight to the tracer.</summary>
     public class TraceTests
     {
-        private static void Show(AdDetail ad)
+        private static void Show(AdDetail ad, string e = "showadsuc")
         {
-            ad.e = "showadsuc";
+            ad.e = e;
             NativeSDK.Instance.AdSDK.Tracer.traceAdLog(new BaseResponse<AdDetail> { code = "1", data = ad });
         }
 
@@ -30,8 +30,8 @@ namespace Tests.Native
             AndroidHost.Start();
             var events = new List<Dictionary<string, object>>();
             StartDailyWindow(0);
-            // sv gears follow the daily total, sv_daily gears the single one.
-            NativeSDK.Instance.initAdConfig(new AdConfig { submitPriceArray = new[] { 1f, 4f }, submitDailyPriceArray = new[] { 2f }, submitDailyTime = 3600 },
+            // sv_daily gears follow the daily total, sv gears the single one.
+            NativeSDK.Instance.initAdConfig(new AdConfig { submitDailyPriceArray = new[] { 1f, 5f }, submitPriceArray = new[] { 2f }, submitDailyTime = 3600 },
                 list => events.AddRange(list ?? new List<Dictionary<string, object>>()));
 
             Show(new AdDetail { adType = "BANNER", price = 1.5f });
@@ -42,12 +42,22 @@ namespace Tests.Native
             Show(new AdDetail { adType = "BANNER", price = 0.25f });
             Assert.Equal(2, events.Count);
 
+            // The first show of a new day counts in the new day's total.
             StartDailyWindow(3_600_001);
             Show(new AdDetail { adType = "BANNER", price = 0.25f });
             Assert.Equal(2, events.Count);
-            Assert.Equal((0f, 3f, 3f), (PlayerPrefs.GetFloat("ad_daily_price", -1), PlayerPrefs.GetFloat("ad_single_price", -1), PlayerPrefs.GetFloat("ad_global_price", -1)));
+            Assert.Equal((0.25f, 3f, 3f), (PlayerPrefs.GetFloat("ad_daily_price", -1), PlayerPrefs.GetFloat("ad_single_price", -1), PlayerPrefs.GetFloat("ad_global_price", -1)));
             Show(new AdDetail { adType = "BANNER", price = 1f });
-            Assert.Equal(1f, Assert.Single(events.GetRange(2, events.Count - 2))["daily_event_val"]);
+            Assert.Equal(1.25f, Assert.Single(events.GetRange(2, events.Count - 2))["daily_event_val"]);
+
+            // A new session clears the single total and its gears; a click is submitted and adds no price.
+            NativeSDK.Instance.AdSDK.Tracer.resetPrice();
+            Show(new AdDetail { adType = "BANNER", price = 2f });
+            Show(new AdDetail { adType = "BANNER", price = 1f }, "clickad");
+            Assert.Equal(5, events.Count);
+            Assert.Equal(2f, events[3]["event_val"]);
+            Assert.Equal("clickad", events[4]["event"]);
+            Assert.Equal(2f, PlayerPrefs.GetFloat("ad_single_price", -1));
         }
 
         [Fact]

@@ -24,11 +24,11 @@ namespace Native.Utils
         }
         
         /// <summary>
-        /// This overload builds a single-name request, not the super pair.
+        /// This overload builds the super pair with no payload.
         /// </summary>
         public static BridgingRequest createSuperRequest(string callMethod)
         {
-            return createRequest(callMethod, null);
+            return createSuperRequest(callMethod, null);
         }
 
         public static BridgingRequest createSuperRequest(string callMethod, object obj)

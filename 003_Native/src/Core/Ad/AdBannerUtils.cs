@@ -32,7 +32,7 @@ namespace Native.Core.Ad
                 {
                     // A failed final result reports the stored showadfail detail. That detail may
                     // be null if none arrived.
-                    if (!res.success())
+                    if (res == null || !res.success())
                     {
                         NativeSDK.Instance.AdSDK.Tracer.traceAdLog(finalPreloadAdDetail);
                     }
@@ -63,14 +63,13 @@ namespace Native.Core.Ad
             NativeBridging.connect<AdBannerResult, AdDetail>(requestCmdStr,
                 res =>
                 {
-                    if (!res.success())
+                    if (res == null || !res.success())
                     {
                         NativeSDK.Instance.AdSDK.Tracer.traceAdLog(finalShowAdDetail);
                     }
 
-                    // res.data is read even on failure, so the callback needs a non-null
-                    // AdBannerResult.
-                    callback?.Invoke(res.data.height);
+                    // A failure that carries no AdBannerResult reports height 0.
+                    callback?.Invoke(res?.data == null ? 0 : res.data.height);
 
                     // The next banner is preloaded after every show attempt, whether it succeeded
                     // or failed.

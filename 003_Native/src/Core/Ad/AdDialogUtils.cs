@@ -28,7 +28,7 @@ namespace Native.Core.Ad
             NativeBridging.connect<object, AdDetail>(requestCmdStr,
                 res =>
                 {
-                    if (!res.success())
+                    if (res == null || !res.success())
                     {
                         NativeSDK.Instance.AdSDK.Tracer.traceAdLog(finalPreloadAdDetail);
                     }
@@ -57,14 +57,14 @@ namespace Native.Core.Ad
             NativeBridging.connect<AdBannerResult, AdDetail>(requestCmdStr,
                 res =>
                 {
-                    if (!res.success())
+                    if (res == null || !res.success())
                     {
                         NativeSDK.Instance.AdSDK.Tracer.traceAdLog(finalShowAdDetail);
                     }
 
-                    // Reads res.data.height regardless of success, then preloads the next dialog
-                    // ad.
-                    callback?.Invoke(res.data.height);
+                    // Reports the height (0 when a failure carries no data), then preloads the
+                    // next dialog ad.
+                    callback?.Invoke(res?.data == null ? 0 : res.data.height);
 
                     preloadADDialogView();
                 },

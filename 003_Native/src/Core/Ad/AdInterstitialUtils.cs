@@ -35,7 +35,7 @@ namespace Native.Core.Ad
             NativeBridging.connect<object, AdDetail>(requestCmdStr,
                 res =>
                 {
-                    if (!res.success())
+                    if (res == null || !res.success())
                     {
                         isPreloaded = false;
                         NativeSDK.Instance.AdSDK.Tracer.traceAdLog(finalPreloadAdDetail);
@@ -75,12 +75,12 @@ namespace Native.Core.Ad
             NativeBridging.connect<object, AdDetail>(requestCmdStr,
                 res =>
                 {
-                    if (!res.success())
+                    if (res == null || !res.success())
                     {
                         NativeSDK.Instance.AdSDK.Tracer.traceAdLog(finalShowAdDetail);
                     }
 
-                    callback?.Invoke(res.success());
+                    callback?.Invoke(res != null && res.success());
 
                     // The flag is re-armed by preloading after every show attempt.
                     preloadADInterstitialVideo();

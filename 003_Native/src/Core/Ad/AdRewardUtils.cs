@@ -27,12 +27,12 @@ namespace Native.Core.Ad
             NativeBridging.connect<object, AdDetail>(requestCmdStr,
                 res =>
                 {
-                    if (!res.success())
+                    if (res == null || !res.success())
                     {
                         NativeSDK.Instance.AdSDK.Tracer.traceAdLog(finalPreloadAdDetail);
                     }
 
-                    action.Invoke(res.success());
+                    action.Invoke(res != null && res.success());
                 }, res =>
                 {
                     if (res.data != null && AdConst.SHOW_AD_FAIL.Equals(res.data.e))
@@ -56,14 +56,13 @@ namespace Native.Core.Ad
             NativeBridging.connect<AdRewardResult, AdDetail>(requestCmdStr,
                 res =>
                 {
-                    if (!res.success())
+                    if (res == null || !res.success())
                     {
                         NativeSDK.Instance.AdSDK.Tracer.traceAdLog(finalShowAdDetail);
                     }
 
-                    // complete is read from res.data even on failure, so the native side must
-                    // always return an AdRewardResult.
-                    callback?.Invoke(res.success(), res.data.complete);
+                    // A null response or one without an AdRewardResult reports not complete.
+                    callback?.Invoke(res != null && res.success(), res?.data != null && res.data.complete);
                 }, res =>
                 {
                     if (res.data != null && AdConst.SHOW_AD_FAIL.Equals(res.data.e))
@@ -84,7 +83,7 @@ namespace Native.Core.Ad
         {
             var requestCmdStr = AdApi.checkADRewardVideoAvailable();
             // Only the success flag matters; no data is parsed.
-            NativeBridging.connect<object>(requestCmdStr, res => { action.Invoke(res.success()); }, null);
+            NativeBridging.connect<object>(requestCmdStr, res => { action.Invoke(res != null && res.success()); }, null);
         }
     }
 }

@@ -29,6 +29,13 @@ namespace Native.Core.Trace
         protected abstract void resetDailyAnalytics();
         protected abstract void resetSingleAnalytics();
 
+        /// <summary>
+        /// Special events of a click; a successful show reaches them through trace.
+        /// </summary>
+        protected virtual void submitSpecialEvents(AdDetail adDetail)
+        {
+        }
+
 
         /// <summary>
         /// The listener is set before initial runs, so subclasses can use it during initialisation.
@@ -41,7 +48,7 @@ namespace Native.Core.Trace
 
         /// <summary>
         /// Null responses or null data are dropped silently. The price trace runs only for
-        /// successful show events.
+        /// successful show events; clicks go to submitSpecialEvents.
         /// </summary>
         public void traceAdLog(BaseResponse<AdDetail> baseAdDetail)
         {
@@ -65,6 +72,10 @@ namespace Native.Core.Trace
             {
                 stringBuilder = trace(adDetail, stringBuilder);
             }
+            else if (string.Equals(AdConst.CLICK_AD, adDetail.e))
+            {
+                submitSpecialEvents(adDetail);
+            }
 
             // posid is added only when present. slotid is always added, even when slot is null.
             if (!string.IsNullOrEmpty(adDetail.platformId))
@@ -84,11 +95,12 @@ namespace Native.Core.Trace
         }
 
         /// <summary>
-        /// Resets only the session total; the daily and all-time totals are kept.
+        /// Resets only the session total and its gears; the daily and all-time totals are kept.
         /// </summary>
         public void resetPrice()
         {
             resetSinglePrice();
+            resetSingleAnalytics();
         }
 
         /// <summary>

@@ -48,18 +48,21 @@ namespace Native.Core.Trace
             daytime = adConfig.submitDailyTime;
 
             // 每日上报档位
-            dailyGears = convertToGear(GearType.Daily, adConfig.submitPriceArray);
+            dailyGears = convertToGear(GearType.Daily, adConfig.submitDailyPriceArray);
             // 单次上报档位
-            singleGears = convertToGear(GearType.Single, adConfig.submitDailyPriceArray);
+            singleGears = convertToGear(GearType.Single, adConfig.submitPriceArray);
         }
 
         /// <summary>
-        /// Order matters: totals are updated first, then gears are checked against the new totals,
-        /// and the day rollover check runs only after events were sent.
+        /// Order matters: the day rollover check runs first, so a new day's total starts with this
+        /// price; then totals are updated and gears are checked against the new totals.
         /// </summary>
         protected override System.Text.StringBuilder trace(Entities.Resp.Ad.AdDetail adDetail,
             System.Text.StringBuilder logBuilder)
         {
+            // 如果跨天，则重置
+            checkOverDaytime(getDaytime());
+
             // 根据最新的新增价格估算总体价格
             calculateAllPrice(adDetail.price);
 
@@ -77,9 +80,6 @@ namespace Native.Core.Trace
             submitEventListener?.Invoke(singleEvents);
             submitEventListener?.Invoke(dailyEvents);
 
-            // 如果跨天，则重置
-            checkOverDaytime(getDaytime());
-
             submitSpecialEvents(adDetail);
             return logBuilder;
         }
@@ -87,7 +87,7 @@ namespace Native.Core.Trace
         /// <summary>
         /// 特殊事件上报： adType == rewardvideo && e == showadsuc | clickad
         /// </summary>
-        private void submitSpecialEvents(Entities.Resp.Ad.AdDetail adDetail)
+        protected override void submitSpecialEvents(Entities.Resp.Ad.AdDetail adDetail)
         {
             var adType = convertAdType(adDetail.adType);
             // Clicks are reported for every ad type, but a successful show is reported only for

@@ -124,6 +124,9 @@ namespace Native.Core.Trace
 
             var price = adDetail.value;
 
+            // 如果跨天，则重置
+            checkOverDaytime(getDaytime());
+
             // 根据最新的新增价格估算总体价格
             calculateAllPrice(price);
 
@@ -138,9 +141,6 @@ namespace Native.Core.Trace
             filterSatisfyDailyEvent(price);
             // 单次：通过云端配置的广告价格档位，过滤是否达到档位
             filterSatisfySingleEvent(price, adDetail.currencyCode);
-
-            // 如果跨天，则重置
-            checkOverDaytime(getDaytime());
 
             return logBuilder;
         }
